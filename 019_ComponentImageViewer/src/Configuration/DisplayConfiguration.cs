@@ -1,0 +1,11 @@
+using System;
+using System.Windows.Controls;
+
+namespace Component.ImageViewer.Configuration
+{
+    /// <summary>   Definition for the image viewer.   </summary>
+    [Serializable]
+    public class DisplayConfiguration
+    {
+    }
+}
