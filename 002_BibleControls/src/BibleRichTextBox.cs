@@ -66,9 +66,7 @@ namespace Bible.Controls
 
         public void SetRtf(string rtfString)
         {
-            // Encoding.Default, the system ANSI code page, is used here, while GetRtf decodes with
-            // UTF-8, so text outside ASCII may not round-trip unchanged.
-            using (MemoryStream ms = new MemoryStream(Encoding.Default.GetBytes(rtfString)))
+            using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(rtfString)))
             {
                 // Selection.Load replaces the selection, so clearing the blocks first makes the
                 // loaded RTF replace all existing content.
@@ -299,7 +297,7 @@ namespace Bible.Controls
                             new OpenBibleDocumentEventArgs(
                                 colVRs[0].VerseFrom,
                                 "BibleRichTextBox",
-                                DocumentType.BibleReferenceDocument,
+                                DocumentType.BibleVerse,
                                 s,
                                 CommonFunctions.GetImage(Properties.Resources.Link16),
                                 null,

@@ -20,6 +20,7 @@ namespace Source.BibleData
         MidTextTitle,
         JesusWords,
         ExtraInfoText,
-        Quote
+        Quote,
+        UnformattedChapterNumber
     };
 }

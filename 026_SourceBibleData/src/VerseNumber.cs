@@ -310,7 +310,7 @@ namespace Source.BibleData
                 }
                 try
                 {
-                    return ToString(selectedBibles[0].BibleBooks, false, chapterVerseSeparator);
+                    return ToString(selectedBibles[0].BibleBooks, shortName, chapterVerseSeparator);
                 }
                 catch
                 {

@@ -105,7 +105,7 @@ namespace Source.BibleData
                 }
                 try
                 {
-                    return ToString(selectedBibles[0].BibleBooks, false, chapterVerseSeparator);
+                    return ToString(selectedBibles[0].BibleBooks, shortName, chapterVerseSeparator);
                 }
                 catch
                 {
@@ -242,7 +242,7 @@ namespace Source.BibleData
                 }
                 try
                 {
-                    return ToString(selectedBibles[0].BibleBooks, false, chapterVerseSeparator);
+                    return ToString(selectedBibles[0].BibleBooks, shortName, chapterVerseSeparator);
                 }
                 catch
                 {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Data.SqlServerCe;
 using System.IO;
 using System.Transactions;
+using Bible.Common;
 using Bible.Common.Data;
 using Bible.Data.Common;
 using Source.BibleBookNamesData.Properties;
@@ -13,7 +14,7 @@ namespace Source.BibleBookNamesData.Data
     {
         #region Fields
 
-        internal static string _sourceLocation = "BookNames.sdf";
+        internal static string _sourceLocation = Path.Combine(CommonFunctions.GetApplicationRootFolder(), "BookNames.sdf");
 
         #endregion
 

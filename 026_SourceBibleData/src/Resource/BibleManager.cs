@@ -415,7 +415,9 @@ namespace Source.BibleData.Resource
                 // The words are parsed again from the original text because the earlier parse had
                 // its wildcards stripped for the LIKE patterns.
                 words = CsvOperation.ParseString(searchParameters.FindWhat); //This needed to reset the wildcard chars.
-                string sentence = string.Join("|", words);
+                // Blank words (a trailing space gives one) are left out, as in the LIKE step above;
+                // an empty alternative would match every verse.
+                string sentence = string.Join("|", words.Where(w => !string.IsNullOrEmpty(w.Trim())));
                 sentence = @"\b(" + sentence + @")\b";
                 sentence = sentence.Replace("*", "[a-zA-Z0-9]*");
                 sentence = sentence.Replace("%", "[a-zA-Z0-9]*");
@@ -425,7 +427,7 @@ namespace Source.BibleData.Resource
                 // are joined as alternatives inside \b(...)\b, so "lov* peace" matches a verse
                 // holding "loved" or "peace". The database step only narrows rows; this step
                 // decides the final result.
-                verses = new Collection<VerseText>(verses.Where(v => regEx.IsMatch(v.Text)).AsParallel().ToList());
+                verses = new Collection<VerseText>(verses.Where(v => regEx.IsMatch(v.Text)).AsParallel().AsOrdered().ToList());
             }
             catch (Exception ex)
             {
