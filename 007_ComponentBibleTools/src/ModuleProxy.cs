@@ -99,7 +99,7 @@ namespace Component.BibleTools
 
 
 
-            testCommandStrip.ToolGroupType = ToolGroupType.CommandToolItem;
+            testCommandStrip.ToolGroupType = ToolGroupType.Tools;
             testCommandStrip.ToolGroups = new Collection<ToolGroup>();
 
             ToolGroup group = new ToolGroup()
@@ -118,7 +118,7 @@ namespace Component.BibleTools
             importerButton.DynamicButtonDescription = new ToolButtonDefinition();
             importerButton.DynamicButtonDescription.Width = 50;
             importerButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Bottom;
-            importerButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndHeader;
+            importerButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             importerButton.DynamicButtonDescription.IsToggleable = false;
 
             importerButton.DynamicButtonDescription.Header = Properties.Resources.ButtonHeaderSourceEditorText;
@@ -147,7 +147,7 @@ namespace Component.BibleTools
             converterButton.DynamicButtonDescription = new ToolButtonDefinition();
             converterButton.DynamicButtonDescription.Width = 50;
             converterButton.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Bottom;
-            converterButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageAndHeader;
+            converterButton.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             converterButton.DynamicButtonDescription.IsToggleable = false;
 
             converterButton.DynamicButtonDescription.Header = Properties.Resources.ButtonHeaderConverterText;

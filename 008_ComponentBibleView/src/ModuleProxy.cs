@@ -29,12 +29,14 @@ namespace Component.BibleView {
     /// builds the tool strips, opens verse passages on request and saves the chosen style and line
     /// wrap per user when closing.
     /// </summary>
-    public class ModuleProxy : BaseDockPanelProxy, IPluginModule, IPluginInfo, IToolCommands, ISubPluginInfo, ISupportedCommonCommands {
+    public class ModuleProxy : BaseDockPanelProxy, IPluginModule, IPluginInfo, IToolCommands, ISubPluginInfo, ISupportedCommonCommands, IConfigurableComponent {
         private const string CONFIGURATION_FILE = "Component.BibleView.xml";
 
         private CommandToolItem m_lineWrapCommandDef;
 
         private ViewDocument m_viewDocument;
+
+        private Collection<ViewDocument> m_viewDocuments = new Collection<ViewDocument>();
 
         private Collection<CommandStrip> m_toolStrips;
 
@@ -173,6 +175,7 @@ namespace Component.BibleView {
 
             m_viewDocument = new ViewDocument();
             m_viewDocument.DisplayConfiguration = this.BibleViewConfiguration.BibleViewDefenition;
+            m_viewDocuments.Add(m_viewDocument);
 
             // Both subscriptions are static events, so this instance stays referenced and receives
             // them for as long as the application runs.
@@ -197,7 +200,10 @@ namespace Component.BibleView {
 
         public override void WindowClosing(Control window) {
             // The window is cast without a check, so only ViewContainer panels may be passed here.
-            m_viewDocument.RemoveViewContainer((ViewContainer)window);
+            // It leaves its own document, which is dropped once empty unless it is the current one.
+            ViewDocument closingDocument = ((ViewContainer)window).ParentViewDocument;
+            closingDocument.RemoveViewContainer((ViewContainer)window);
+            if (closingDocument.ViewContainers.Count == 0 && closingDocument != m_viewDocument) m_viewDocuments.Remove(closingDocument);
 
             // Unchecks only the style button of the closing view's type, and only when that button
             // has live controls.
@@ -255,7 +261,7 @@ namespace Component.BibleView {
                     makeVisible,
                     Properties.Resources.TabName,
                     myImage,
-                    AllowDockType.PanelStateAll & ~AllowDockType.PanelStateFloating,
+                    AllowDockType.Document,
                     VIEW_MANAGER_PANEL_NAME, true));
             }
         }
@@ -318,7 +324,7 @@ namespace Component.BibleView {
 
             m_toolStrips.Add(viewManagementStrip);
 
-            viewManagementStrip.ToolGroupType = ToolGroupType.Vertical;
+            viewManagementStrip.ToolGroupType = ToolGroupType.BibleBrowser;
             viewManagementStrip.ToolGroups = new Collection<ToolGroup>();
 
             ToolGroup viewGroup = new ToolGroup() {
@@ -330,8 +336,8 @@ namespace Component.BibleView {
             CommandToolItem createNewViewCommand = new CommandToolItem();
             createNewViewCommand.DynamicButtonDescription = new ToolButtonDefinition();
             createNewViewCommand.DynamicButtonDescription.Width = 50;
-            createNewViewCommand.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Above;
-            createNewViewCommand.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+            createNewViewCommand.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+            createNewViewCommand.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             createNewViewCommand.DynamicButtonDescription.IsToggleable = false;
             createNewViewCommand.DynamicButtonDescription.Header = Properties.Resources.ButtonHeaderNewBibleView;
             createNewViewCommand.ToolTip = Properties.Resources.ButtonHeaderNewBibleViewToolTip;
@@ -352,8 +358,8 @@ namespace Component.BibleView {
             CommandToolItem cloneCurrentViewCommand = new CommandToolItem();
             cloneCurrentViewCommand.DynamicButtonDescription = new ToolButtonDefinition();
             cloneCurrentViewCommand.DynamicButtonDescription.Width = 50;
-            cloneCurrentViewCommand.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Above;
-            cloneCurrentViewCommand.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+            cloneCurrentViewCommand.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+            cloneCurrentViewCommand.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             cloneCurrentViewCommand.DynamicButtonDescription.IsToggleable = false;
             cloneCurrentViewCommand.DynamicButtonDescription.Header = Properties.Resources.ButtonHeaderCloneBibleView;
             cloneCurrentViewCommand.ToolTip = Properties.Resources.ButtonHeaderCloneBibleViewToolTip;
@@ -391,7 +397,7 @@ namespace Component.BibleView {
             viewManagementStrip.LocalConfiguration.DesiredHeight = 620;
             viewManagementStrip.LocalConfiguration.DesiredWidth = 620;
             viewManagementStrip.LocalConfiguration.HelpImage = null;
-            viewManagementStrip.LocalConfiguration.ConfigurationFor = ConfigurationForType.ApplicationSettings;
+            viewManagementStrip.LocalConfiguration.ConfigurationFor = ConfigurationForType.Component;
             // Reading ConfigurationPages here creates the first configuration control and replaces
             // m_configurationPages.
             viewManagementStrip.LocalConfiguration.ConfigurationPages = this.ConfigurationPages;
@@ -411,14 +417,14 @@ namespace Component.BibleView {
             };
             viewToolsStrip.ToolGroups.Add(viewManagementGroup1);
 
-            viewToolsStrip.ToolGroupType = ToolGroupType.Vertical;
+            viewToolsStrip.ToolGroupType = ToolGroupType.BibleBrowser;
 
             viewManagementGroup1.ToolItems = new Collection<CommandToolItem>();
             this.m_lineWrapCommandDef = new CommandToolItem();
             this.m_lineWrapCommandDef.DynamicButtonDescription = new ToolButtonDefinition();
             this.m_lineWrapCommandDef.DynamicButtonDescription.Width = 50;
-            this.m_lineWrapCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Above;
-            this.m_lineWrapCommandDef.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+            this.m_lineWrapCommandDef.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+            this.m_lineWrapCommandDef.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             // Only the line wrap button toggles; the new and clone buttons are plain push buttons.
             this.m_lineWrapCommandDef.DynamicButtonDescription.IsToggleable = true;
             this.m_lineWrapCommandDef.DynamicButtonDescription.Header = Properties.Resources.ButtonHeaderViewLineWrap;
@@ -447,10 +453,11 @@ namespace Component.BibleView {
         }
 
         private void configurationControl_DisplayConfigurationChanged(object sender, DisplayConfigurationChangedEventArgs e) {
-            // The new display settings are kept in the saved configuration and pushed to the
-            // current document only; other documents keep theirs.
+            // The new display settings are kept in the saved configuration and pushed to every
+            // open document, which redraws its views with them.
             BibleViewConfiguration.BibleViewDefenition = e.Configuraiton;
-            m_viewDocument.DisplayConfiguration = BibleViewConfiguration.BibleViewDefenition;
+            foreach (ViewDocument viewDocument in m_viewDocuments)
+                viewDocument.DisplayConfiguration = BibleViewConfiguration.BibleViewDefenition;
         }
 
         private void ViewTypechanged_Click(object sender, EventArgs e) {
@@ -469,12 +476,12 @@ namespace Component.BibleView {
         }
 
         public void MessengerOpenDocument_OpenDocument(object sender, OpenDocumentEventArgs oa) {
-            // Only verse locator requests are handled; other document types are ignored here.
-            if (oa.Type == DocumentType.VerseLocator) {
+            // Only Bible verse requests are handled; other document types are ignored here.
+            if (oa.Type == DocumentType.BibleVerse) {
                 try {
                     if (SettingsBucket.DataBucket.ContainsKey("SelectedBibles")) {
                         Collection<BibleInfo> bibles = CommonFunctions.GetObjectFromSettingsBucket<Collection<BibleInfo>>("SelectedBibles");
-                        // Document is cast directly to VerseNumber, so a VerseLocator request with
+                        // Document is cast directly to VerseNumber, so a BibleVerse request with
                         // any other payload throws and is reported through the catch below.
                         string currentLocation = ((VerseNumber)oa.Document).ToString(false);
 
@@ -518,6 +525,7 @@ namespace Component.BibleView {
                 //allow the furrent document to fall through to close to allow for a new one to be created.
                 m_viewDocument = new ViewDocument();
                 m_viewDocument.DisplayConfiguration = this.BibleViewConfiguration.BibleViewDefenition;
+                m_viewDocuments.Add(m_viewDocument);
 
                 // A container is created here and may be created again in CreateOrShowHideView if
                 // GetCurrent still returns null.

@@ -102,8 +102,8 @@ namespace Component.BibleView.ColumnView
                _viewPanelShowHide = new CommandToolItem();
                _viewPanelShowHide.DynamicButtonDescription = new ToolButtonDefinition();
                _viewPanelShowHide.DynamicButtonDescription.Width = 50;
-               _viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.BothAbove;
-               _viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageOnly;
+               _viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+               _viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Either;
                _viewPanelShowHide.DynamicButtonDescription.IsToggleable = true;
                _viewPanelShowHide.DynamicButtonDescription.Header = Properties.Resources.ComponentViewName;
                _viewPanelShowHide.ToolTip = Properties.Resources.ComponentViewName;
@@ -154,7 +154,7 @@ namespace Component.BibleView.ColumnView
                   else
                   {
                      //Don't highlight for special text types.
-                     TextPartType[] specialTextTypes = new TextPartType[] { TextPartType.MidHeading, TextPartType.ExtraInformation };
+                     TextPartType[] specialTextTypes = new TextPartType[] { TextPartType.MidTextTitle, TextPartType.ExtraInfoText };
 
                      // Stored before the build so OnRefreshView and the context menu work from the
                      // last arguments shown.
@@ -247,7 +247,6 @@ namespace Component.BibleView.ColumnView
 
                         richTBs.Add(rtfView);
 
-                        // columnIndex advances only for chapters that have a book.
                         if (null != chaptersInTranslations[columnIndex].BibleBook)
                         {
                            BibleInfo translation = chaptersInTranslations[columnIndex].BibleBook.Bible;
@@ -284,8 +283,8 @@ namespace Component.BibleView.ColumnView
                               verseParagraph.Inlines.Add(run);
                               bool clickWord = false;
                               // A verse is highlighted if it falls inside any of the requested
-                              // ranges. Null ranges are skipped. Only Plain and Quote parts switch
-                              // to SelectedVerseFont; JesusWord keeps its own font.
+                              // ranges. Null ranges are skipped. Only Text and Quote parts switch
+                              // to SelectedVerseFont; JesusWords keeps its own font.
                               if (null != viewDisplayArgs.VersesToSelect)
                               {
                                  foreach (VerseRange verseRange in viewDisplayArgs.VersesToSelect)
@@ -301,15 +300,15 @@ namespace Component.BibleView.ColumnView
                               bool midTileExist = false;
                               foreach (TextPart versePart in verse.TextParts)
                               {
-                                 // midTileExist becomes true at the first Plain, Quote or
-                                 // JesusWord part. Headings and extra information that come before
+                                 // midTileExist becomes true at the first Text, Quote or
+                                 // JesusWords part. Headings and extra information that come before
                                  // any text were already shown by ShowPreliminaryInformationText,
                                  // so the cases below skip them until this flag is set.
-                                 midTileExist = midTileExist || versePart.TextType == TextPartType.Plain || versePart.TextType == TextPartType.Quote || versePart.TextType == TextPartType.JesusWord;
+                                 midTileExist = midTileExist || versePart.TextType == TextPartType.Text || versePart.TextType == TextPartType.Quote || versePart.TextType == TextPartType.JesusWords;
                                  Run verseRun = null;
                                  switch (versePart.TextType)
                                  {
-                                    case TextPartType.MidHeading:
+                                    case TextPartType.MidTextTitle:
                                        {
                                           if (midTileExist)
                                           {
@@ -339,7 +338,7 @@ namespace Component.BibleView.ColumnView
                                           }
                                        }
                                        break;
-                                    case TextPartType.ExtraInformation:
+                                    case TextPartType.ExtraInfoText:
                                        {
                                           // When the verse has no text of its own, the extra
                                           // information is shown inline in the verse paragraph
@@ -373,7 +372,7 @@ namespace Component.BibleView.ColumnView
                                           }
                                        }
                                        break;
-                                    case TextPartType.JesusWord:
+                                    case TextPartType.JesusWords:
                                        {
                                           verseRun = PrepareRun(versePart.Text, DisplayConfiguration.JesusWordFont, translation.AlternativeFontName);
                                        }
@@ -386,7 +385,7 @@ namespace Component.BibleView.ColumnView
                                              verseRun = PrepareRun(versePart.Text, DisplayConfiguration.QuoteFont, translation.AlternativeFontName);
                                        }
                                        break;
-                                    case TextPartType.Plain:
+                                    case TextPartType.Text:
                                     default:
                                        {
                                           if (clickWord)
@@ -416,9 +415,8 @@ namespace Component.BibleView.ColumnView
                            }
                            ////Bible text selection
                            ApplyTextSelection(rtfView, viewDisplayArgs.RegExTextSelection, viewDisplayArgs.RegExSelectionCaseSensitive);
-
-                           columnIndex++;
                         }
+                        columnIndex++;
                      }
                      // Matches BeginInit on the grid before the columns were rebuilt.
                      _layoutGrid.EndInit();
@@ -488,13 +486,13 @@ namespace Component.BibleView.ColumnView
             }
             // Extra information gets its own paragraph only when the verse has text. Otherwise the
             // main loop shows it inline, so it is not shown twice.
-            if ((verse.TextParts[lineIndex].TextType == TextPartType.ExtraInformation) && !String.IsNullOrEmpty(verse.Text))
+            if ((verse.TextParts[lineIndex].TextType == TextPartType.ExtraInfoText) && !String.IsNullOrEmpty(verse.Text))
             {
                Paragraph extraInfoPara = CreateExtraInfoParagraph(verse.TextParts[lineIndex], currentBibleInfo.AlternativeFontName);
                richTextBox.Document.Blocks.Add(extraInfoPara);
                continue;
             }
-            if (verse.TextParts[lineIndex].TextType == TextPartType.MidHeading)
+            if (verse.TextParts[lineIndex].TextType == TextPartType.MidTextTitle)
             {
                Paragraph midVersePara = CreateMidTileParagraph(verse.TextParts[lineIndex], currentBibleInfo.AlternativeFontName);
                richTextBox.Document.Blocks.Add(midVersePara);
@@ -624,7 +622,7 @@ namespace Component.BibleView.ColumnView
          // both the document title and the look-up text.
          if (control.Selection.Text.Length < 100)
          {
-            MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(control.Selection.Text, this.ModuleName, DocumentType.Lookup, control.Selection.Text, ModuleImage));
+            MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(control.Selection.Text, this.ModuleName, DocumentType.String, control.Selection.Text, ModuleImage));
          }
       }
 
@@ -652,11 +650,11 @@ namespace Component.BibleView.ColumnView
 
          string searchString = "";
          object contextOwner = null;
-         DocumentType targetDocumentType = DocumentType.Index;
+         DocumentType targetDocumentType = DocumentType.BibleVerse;
 
          var txtRange = control.Selection;
-         // Extension commands are requested only when the caret is inside a run tagged with a
-         // VerseText. The verse location is then the context owner.
+         // When the caret is inside a run tagged with a VerseText, the verse location is the
+         // context owner; otherwise selected text is, and without either nothing is requested.
          if (null != control.CaretPosition.Parent)
          {
             Run run = control.CaretPosition.Parent as Run;
@@ -666,8 +664,8 @@ namespace Component.BibleView.ColumnView
                if (null != verseLocation)
                {
                   contextOwner = verseLocation.Location;
-                  targetDocumentType = DocumentType.Index;////Force to index = verse
-                  selectedText = verseLocation.GetLocationTitle();
+                  targetDocumentType = DocumentType.BibleVerse;
+                  selectedText = verseLocation.GetLocationTitle(false);
 
                   searchString = txtRange.Text;//whole verse.selection doesn't work here.
                }
@@ -678,8 +676,9 @@ namespace Component.BibleView.ColumnView
          {
             if (!String.IsNullOrEmpty(txtRange.Text))
             {
-               targetDocumentType = DocumentType.SearchRef;
+               targetDocumentType = DocumentType.String;
                searchString = txtRange.Text;
+               contextOwner = searchString;
             }
          }
 

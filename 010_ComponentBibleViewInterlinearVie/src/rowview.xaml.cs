@@ -51,7 +51,7 @@ namespace Component.BibleView.InterlinearView
         #endregion
         public string ModuleName
         {
-            get { return Resources.ComponentViewName; }
+            get { return Properties.Resources.ComponentViewName; }
         }
 
         public string ModuleVersion
@@ -62,22 +62,22 @@ namespace Component.BibleView.InterlinearView
 
         public string Author
         {
-            get { return Resources.ModuleAuthor; }
+            get { return Properties.Resources.ModuleAuthor; }
         }
 
         public string Description
         {
-            get { return Resources.ModuleDescription; }
+            get { return Properties.Resources.ModuleDescription; }
         }
 
         public BitmapImage ModuleImage
         {
-            get { return CommonFunctions.GetImage(Resources.RowView16); }
+            get { return CommonFunctions.GetImage(Properties.Resources.RowView16); }
         }
 
         public BitmapImage ModuleImageBig
         {
-            get { return CommonFunctions.GetImage(Resources.RowView32); }
+            get { return CommonFunctions.GetImage(Properties.Resources.RowView32); }
         }
 
         public int LoadSequence
@@ -96,21 +96,21 @@ namespace Component.BibleView.InterlinearView
                     _viewPanelShowHide = new CommandToolItem();
                     _viewPanelShowHide.DynamicButtonDescription = new ToolButtonDefinition();
                     _viewPanelShowHide.DynamicButtonDescription.Width = 50;
-                    _viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageOnLeft;
-                    _viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.CaptionAndImage;
+                    _viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+                    _viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
                     _viewPanelShowHide.DynamicButtonDescription.IsToggleable = true;
-                    _viewPanelShowHide.DynamicButtonDescription.Header = Resources.ComponentViewName;
-                    _viewPanelShowHide.ToolTip = Resources.ComponentViewName;
+                    _viewPanelShowHide.DynamicButtonDescription.Header = Properties.Resources.ComponentViewName;
+                    _viewPanelShowHide.ToolTip = Properties.Resources.ComponentViewName;
                     _viewPanelShowHide.DynamicButtonDescription.UniqueName = INTERLINEAR_BUTTON_NAME;
                     _viewPanelShowHide.DynamicButtonDescription.Image = new System.Windows.Controls.Image();
                     // BeginInit and EndInit bracket the Source assignment so the image initialises
                     // once with its source set.
                     _viewPanelShowHide.DynamicButtonDescription.Image.BeginInit();
-                    _viewPanelShowHide.DynamicButtonDescription.Image.Source = CommonFunctions.GetImage(Resources.RowView16);
+                    _viewPanelShowHide.DynamicButtonDescription.Image.Source = CommonFunctions.GetImage(Properties.Resources.RowView16);
                     _viewPanelShowHide.DynamicButtonDescription.Image.EndInit();
                     _viewPanelShowHide.DynamicButtonDescription.LargeImage = new System.Windows.Controls.Image();
                     _viewPanelShowHide.DynamicButtonDescription.LargeImage.BeginInit();
-                    _viewPanelShowHide.DynamicButtonDescription.LargeImage.Source = CommonFunctions.GetImage(Resources.RowView32);
+                    _viewPanelShowHide.DynamicButtonDescription.LargeImage.Source = CommonFunctions.GetImage(Properties.Resources.RowView32);
                     _viewPanelShowHide.DynamicButtonDescription.LargeImage.EndInit();
                 }
                 return _viewPanelShowHide;
@@ -190,7 +190,7 @@ namespace Component.BibleView.InterlinearView
                     return;
                 }
 
-                TextPartType[] textPartTypesToShow = new TextPartType[] { TextPartType.MidTitle, TextPartType.ExtraInfo };
+                TextPartType[] textPartTypesToShow = new TextPartType[] { TextPartType.MidTextTitle, TextPartType.ExtraInfoText };
 
                 this._chaptersInTranslations = viewDisplayArgs;
                 Collection<Chapter> chaptersInTranslations = viewDisplayArgs.ChaptersInTranslations;
@@ -285,12 +285,12 @@ namespace Component.BibleView.InterlinearView
                             foreach (TextPart part in c.Verses[currentVerse].TextParts)
                             {
                                 // This flag becomes true at the first body part (basic, quoted or
-                                // Jesus text) of the verse. A MidTitle or ExtraInfo part seen
+                                // Jesus text) of the verse. A MidTextTitle or ExtraInfoText part seen
                                 // before that is a leading heading, which
                                 // ShowPreliminaryInformationText already placed above the row, so
                                 // it is skipped here. One seen after body text is a mid-verse
                                 // heading and splits the row.
-                                isJesusTextFound = isJesusTextFound || part.TextType == TextPartType.BasicText || part.TextType == TextPartType.QuotedText || part.TextType == TextPartType.JesusSaysText;
+                                isJesusTextFound = isJesusTextFound || part.TextType == TextPartType.Text || part.TextType == TextPartType.Quote || part.TextType == TextPartType.JesusWords;
                                 // The number and translation runs get the verse as Tag so
                                 // ScrollToverse and the context menu can map a run back to a
                                 // verse. The number run ends up tagged with the last translation's
@@ -302,12 +302,12 @@ namespace Component.BibleView.InterlinearView
 
                                 switch (part.TextType)
                                 {
-                                    case TextPartType.MidTitle:
+                                    case TextPartType.MidTextTitle:
                                         if (isJesusTextFound)
                                         {
                                             // Only the first translation with a BibleBook inserts
                                             // mid-verse headings, so each heading appears once per
-                                            // row. In later translations MidTitle parts produce no
+                                            // row. In later translations MidTextTitle parts produce no
                                             // output at all.
                                             if (hitCount == 1)
                                             {
@@ -325,10 +325,10 @@ namespace Component.BibleView.InterlinearView
                                             }
                                         }
                                         break;
-                                    case TextPartType.ExtraInfo:
+                                    case TextPartType.ExtraInfoText:
                                         if (hitCount == 1)
                                         {
-                                            // ExtraInfo on a verse with no text is shown inline in
+                                            // ExtraInfoText on a verse with no text is shown inline in
                                             // the row. ShowPreliminaryInformationText applies the
                                             // same test the other way round, so such info is never
                                             // shown twice.
@@ -350,7 +350,7 @@ namespace Component.BibleView.InterlinearView
                                             }
                                         }
                                         break;
-                                    case TextPartType.QuotedText:
+                                    case TextPartType.Quote:
                                         // A selected verse uses SelectedVerseFont for every body
                                         // part, overriding the quote and Jesus-word styles.
                                         if (isVerseSelected)
@@ -362,7 +362,7 @@ namespace Component.BibleView.InterlinearView
                                             addedText = this.PrepareRun(part.Text, this.DisplayConfiguration.QuoteFont, relevantFontName);
                                         }
                                         break;
-                                    case TextPartType.JesusSaysText:
+                                    case TextPartType.JesusWords:
                                         if (isVerseSelected)
                                         {
                                             addedText = this.PrepareRun(part.Text, this.DisplayConfiguration.SelectedVerseFont, relevantFontName);
@@ -372,7 +372,7 @@ namespace Component.BibleView.InterlinearView
                                             addedText = this.PrepareRun(part.Text, this.DisplayConfiguration.JesusWordFont, relevantFontName);
                                         }
                                         break;
-                                    case TextPartType.BasicText:
+                                    case TextPartType.Text:
                                     // Unknown part types are rendered as basic text.
                                     default:
                                         if (isVerseSelected)
@@ -464,7 +464,7 @@ namespace Component.BibleView.InterlinearView
                 {
                     if (specialTextTypes.Contains(verse.TextParts[partIndex].TextType))
                     {
-                        if (verse.TextParts[partIndex].TextType == TextPartType.ExtraInfo)
+                        if (verse.TextParts[partIndex].TextType == TextPartType.ExtraInfoText)
                         {
                             if (!String.IsNullOrEmpty(verse.Text))
                             {
@@ -473,7 +473,7 @@ namespace Component.BibleView.InterlinearView
                             }
                         }
 
-                        if (verse.TextParts[partIndex].TextType == TextPartType.MidTitle)
+                        if (verse.TextParts[partIndex].TextType == TextPartType.MidTextTitle)
                         {
                             Paragraph midTextParagraph = CreateMidTileParagraph(verse.TextParts[partIndex], currentBibleInfo.AlternativeFontName);
                             richTextBox.Document.Blocks.Add(midTextParagraph);
@@ -590,7 +590,7 @@ namespace Component.BibleView.InterlinearView
             if (this._rtfRowView.Selection.Text.Length < 100)
             {
 
-                MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(this._rtfRowView.Selection.Text, ModuleName, DocumentType.InternetSearch, this._rtfRowView.Selection.Text, this.ModuleImage, null, false, null));
+                MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(this._rtfRowView.Selection.Text, ModuleName, DocumentType.String, this._rtfRowView.Selection.Text, this.ModuleImage, null, false, null));
             }
         }
 
@@ -613,7 +613,7 @@ namespace Component.BibleView.InterlinearView
             String language = String.Empty;
             BibleInfo bible = null;
             Object verseLocation = null;
-            DocumentType documentType = DocumentType.Verse;
+            DocumentType documentType = DocumentType.BibleVerse;
 
             TextSelection selection = this._rtfRowView.Selection;
 
@@ -627,7 +627,7 @@ namespace Component.BibleView.InterlinearView
                     if (verseText != null)
                     {
                         verseLocation = verseText.Location;
-                        documentType = DocumentType.Verse;
+                        documentType = DocumentType.BibleVerse;
                         eventTitle = verseText.GetLocationTitle(false);
 
                         if (verseText.Bible != null)
@@ -645,8 +645,9 @@ namespace Component.BibleView.InterlinearView
             {
                 if (!String.IsNullOrEmpty(selection.Text))
                 {
-                    documentType = DocumentType.FreeText;
+                    documentType = DocumentType.String;
                     text = selection.Text;
+                    verseLocation = text;
                 }
             }
 
@@ -666,7 +667,7 @@ namespace Component.BibleView.InterlinearView
                     documentType,
                     language,
                     bible,
-                    CommandToExtendType.Self);
+                    CommandToExtendType.ContextMenu);
 
                 // Extensions fill ExtensionCommands during this call. Each returned group is
                 // appended after its own separator.
@@ -725,8 +726,8 @@ namespace Component.BibleView.InterlinearView
         private void SaveCallbackFunction()
         {
             SaveFileDialog saveFileDialog = new SaveFileDialog();
-            saveFileDialog.Title = Resources.SaveBibleTextDialogTitle;
-            saveFileDialog.Filter = Resources.SaveBibleTexFilter;
+            saveFileDialog.Title = Properties.Resources.SaveBibleTextDialogTitle;
+            saveFileDialog.Filter = Properties.Resources.SaveBibleTexFilter;
             saveFileDialog.FilterIndex = 1;
             saveFileDialog.RestoreDirectory = true;
             if (saveFileDialog.ShowDialog() == true)

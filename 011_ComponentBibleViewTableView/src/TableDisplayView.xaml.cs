@@ -82,7 +82,7 @@ namespace Component.BibleView.TableView
         if (_viewPanelShowHide == null)
         {
           _viewPanelShowHide = new CommandToolItem();
-          _viewPanelShowHide.DynamicButtonDescription = new ToolButtonDefinition() { Width = 50, ImagePosition = ButtonImagePosition.Left, PartVisibility = ButtonPartVisibility.ImageAndText, IsToggleable = true, Header = Properties.Resources.ComponentViewName };
+          _viewPanelShowHide.DynamicButtonDescription = new ToolButtonDefinition() { Width = 50, ImagePosition = ButtonImagePosition.Left, PartVisibility = ButtonPartVisibility.IconAndText, IsToggleable = true, Header = Properties.Resources.ComponentViewName };
           _viewPanelShowHide.ToolTip = Properties.Resources.ComponentViewName;
           _viewPanelShowHide.DynamicButtonDescription.UniqueName = INTERLINEAR_BUTTON_NAME;
 
@@ -169,7 +169,7 @@ namespace Component.BibleView.TableView
             _rtfTableDisplayView.Document.Blocks.Clear();
             return;
           }
-          TextPartType[] specialTextTypes = { TextPartType.MidText, TextPartType.Prelimenary };
+          TextPartType[] specialTextTypes = { TextPartType.MidTextTitle, TextPartType.ExtraInfoText };
           // Kept for OnRefreshView and for the fallback title in the context menu.
           _chaptersInTranslations = viewDisplayArgs;
           Collection<Chapter> chapters = viewDisplayArgs.ChaptersInTranslations;
@@ -298,23 +298,23 @@ namespace Component.BibleView.TableView
                     }
                   }
                 }
-                // preliminaryWritten becomes true once a BookName, Quote or Jesus part has been
+                // preliminaryWritten becomes true once a Text, Quote or JesusWords part has been
                 // seen in this verse, and it never resets. It is updated before the switch, so the
-                // current part already counts. After that, MidText and Prelimenary parts no longer
+                // current part already counts. After that, MidTextTitle and ExtraInfoText parts no longer
                 // get their own paragraphs.
                 bool preliminaryWritten = false;
 
                 foreach (TextPart versePart in chapter.Verses[verseIndex].TextParts)
                 {
-                  preliminaryWritten = preliminaryWritten || ((versePart.TextType == TextPartType.BookName) || (versePart.TextType == TextPartType.Quote)) || ((versePart.TextType == TextPartType.Jesus));
+                  preliminaryWritten = preliminaryWritten || ((versePart.TextType == TextPartType.Text) || (versePart.TextType == TextPartType.Quote)) || ((versePart.TextType == TextPartType.JesusWords));
                   run.Tag = chapter.Verses[verseIndex];
                   Run r = null;
                   switch (versePart.TextType)
                   {
-                    // A MidText part that comes before any verse text closes the current
+                    // A MidTextTitle part that comes before any verse text closes the current
                     // paragraph, adds the title paragraph, and starts a fresh paragraph for the
-                    // text that follows. A MidText part after verse text adds nothing.
-                    case TextPartType.MidText:
+                    // text that follows. A MidTextTitle part after verse text adds nothing.
+                    case TextPartType.MidTextTitle:
                       if (!preliminaryWritten)
                       {
                         tc1.Blocks.Add(paragraph);
@@ -325,7 +325,7 @@ namespace Component.BibleView.TableView
                         paragraph.Padding = new Thickness(0.0);
                       }
                       break;
-                    case TextPartType.Prelimenary:
+                    case TextPartType.ExtraInfoText:
                       // When the verse has no text of its own, the preliminary text is shown
                       // inline in ExtraInfoFont rather than as a separate paragraph.
                       if (string.IsNullOrEmpty(chapter.Verses[verseIndex].Text))
@@ -349,13 +349,13 @@ namespace Component.BibleView.TableView
                       else
                         r = PrepareRun(versePart.Text, DisplayConfiguration.QuoteFont, fontName);
                       break;
-                    case TextPartType.Jesus:
+                    case TextPartType.JesusWords:
                       if (selectedVerse)
                         r = PrepareRun(versePart.Text, DisplayConfiguration.SelectedVerseFont, fontName);
                       else
                         r = PrepareRun(versePart.Text, DisplayConfiguration.JesusWordFont, fontName);
                       break;
-                    case TextPartType.BookName:
+                    case TextPartType.Text:
                     default:
                       if (selectedVerse)
                         r = PrepareRun(versePart.Text, DisplayConfiguration.SelectedVerseFont, fontName);
@@ -435,7 +435,7 @@ namespace Component.BibleView.TableView
         {
           if (specialTextTypes.Contains(verse.TextParts[i].TextType))
           {
-            if ((verse.TextParts[i].TextType == TextPartType.Prelimenary))
+            if ((verse.TextParts[i].TextType == TextPartType.ExtraInfoText))
             {
               if (!string.IsNullOrEmpty(verse.Text))
               {
@@ -444,7 +444,7 @@ namespace Component.BibleView.TableView
 
               }
             }
-            if ((verse.TextParts[i].TextType == TextPartType.MidText))
+            if ((verse.TextParts[i].TextType == TextPartType.MidTextTitle))
             {
               Paragraph p = CreateMidTileParagraph(verse.TextParts[i], currentBibleInfo.AlternativeFontName);
               tableCell.Blocks.Add(p);
@@ -562,7 +562,7 @@ namespace Component.BibleView.TableView
       // Selections of 100 characters or more are ignored. An empty selection is still sent.
       if (_rtfTableDisplayView.Selection.Text.Length < 100)
       {
-        MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(_rtfTableDisplayView.Selection.Text, ModuleName, DocumentType.DictionaryEntry, _rtfTableDisplayView.Selection.Text, ModuleImage));
+        MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(_rtfTableDisplayView.Selection.Text, ModuleName, DocumentType.String, _rtfTableDisplayView.Selection.Text, ModuleImage));
       }
     }
 
@@ -579,7 +579,7 @@ namespace Component.BibleView.TableView
       string language = String.Empty;
       BibleInfo bibleInfo = null;
       object locationIdentification = null;
-      DocumentType currentDocType = DocumentType.Root;
+      DocumentType currentDocType = DocumentType.BibleVerse;
       TextSelection selectedText = _rtfTableDisplayView.Selection;
 
       // The Run holding the caret carries the VerseText tag set during rendering, which gives the
@@ -594,7 +594,7 @@ namespace Component.BibleView.TableView
           if (verseText != null)
           {
             locationIdentification = verseText.Location;
-            currentDocType = DocumentType.Root;
+            currentDocType = DocumentType.BibleVerse;
             documentName = verseText.GetLocationTitle(false);
             if (verseText.Bible != null)
             {
@@ -609,8 +609,9 @@ namespace Component.BibleView.TableView
       {
         if (!String.IsNullOrEmpty(selectedText.Text))
         {
-          currentDocType = DocumentType.SelectedText;
+          currentDocType = DocumentType.String;
           textAtLocation = selectedText.Text;
+          locationIdentification = textAtLocation;
         }
       }
 
@@ -622,7 +623,7 @@ namespace Component.BibleView.TableView
           documentName = this._chaptersInTranslations.ChaptersInTranslations[0].BibleBook.FullName + " " + this._chaptersInTranslations.VerseNumber.Chapter.ToString();
         }
 
-        ExtendCommandEventArgs extendCommand = new ExtendCommandEventArgs(locationIdentification, documentName, textAtLocation, currentDocType, language, bibleInfo, CommandToExtendType.CopyCommands);
+        ExtendCommandEventArgs extendCommand = new ExtendCommandEventArgs(locationIdentification, documentName, textAtLocation, currentDocType, language, bibleInfo, CommandToExtendType.ContextMenu);
         // ExtensionCommands is read right after sending. Each returned collection becomes a group
         // preceded by a separator.
         MessengerExtendCommand.SendExtendCommand("InterlinearView", extendCommand);

@@ -111,8 +111,8 @@ namespace Component.Images
           CommandToolItem button = new CommandToolItem();
           button.DynamicButtonDescription = new ToolButtonDefinition();
           button.DynamicButtonDescription.Width = 50;
-          button.DynamicButtonDescription.ImagePosition = ButtonImagePosition.OnBottom;
-          button.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.SplitDropDown;
+          button.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Bottom;
+          button.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Either;
           // Toggleable so IsChecked can follow whether the panel is visible.
           button.DynamicButtonDescription.IsToggleable = true;
           button.DynamicButtonDescription.Header = Images.Properties.Resources.ButtonHeader;

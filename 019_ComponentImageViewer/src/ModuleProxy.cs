@@ -331,7 +331,7 @@ namespace Component.ImageViewer
             commandStrip.LocationDesiredSequence = 1;
             commandStrip.LocationDesiredRow = 0;
             _toolStrips.Add(commandStrip);
-            commandStrip.ToolGroupType = ToolGroupType.Tool;
+            commandStrip.ToolGroupType = ToolGroupType.MultimediaGroup;
             commandStrip.ToolGroups = new Collection<ToolGroup>();
 
             ToolGroup toolGroupNewView = new ToolGroup();
@@ -343,7 +343,7 @@ namespace Component.ImageViewer
             itemNewView.DynamicButtonDescription = new ToolButtonDefinition();
             itemNewView.DynamicButtonDescription.Width = 50;
             itemNewView.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Right;
-            itemNewView.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Never;
+            itemNewView.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Either;
             itemNewView.DynamicButtonDescription.IsToggleable = false;
             itemNewView.DynamicButtonDescription.Header = Component.ImageViewer.Properties.Resources.ButtonHeaderNewImageViewer;
             itemNewView.ToolTip = Component.ImageViewer.Properties.Resources.ButtonHeaderNewImageViewerToolTip;
@@ -382,7 +382,7 @@ namespace Component.ImageViewer
             commandStrip.LocalConfiguration.DesiredHeight = 620;
             commandStrip.LocalConfiguration.DesiredWidth = 620;
             commandStrip.LocalConfiguration.HelpImage = null;
-            commandStrip.LocalConfiguration.ConfigurationFor = ConfigurationForType.Addin;
+            commandStrip.LocalConfiguration.ConfigurationFor = ConfigurationForType.Component;
 
             // A second strip with the same name and no groups is registered alongside the tool
             // strip.

@@ -7,7 +7,6 @@ using System.Windows.Media.Imaging;
 
 using Bible.Common;
 using Bible.Common.Actions;
-using Bible.Common.Configuration;
 using Bible.Module.Common.Plugin;
 using Bible.Module.Common.Plugin.Commands;
 
@@ -54,7 +53,7 @@ namespace Component.Multimedia
                     button.DynamicButtonDescription = new ToolButtonDefinition();
                     button.DynamicButtonDescription.Width = 50;
                     button.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Right;
-                    button.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+                    button.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
                     // Toggleable, so IsChecked can mirror the panel's visibility through
                     // PanelsVisibilityChange.
                     button.DynamicButtonDescription.IsToggleable = true;
@@ -137,12 +136,12 @@ namespace Component.Multimedia
                 image.Stretch = Stretch.None;
                 image.EndInit();
 
-                // Docking is limited to the bottom left and bottom right areas.
+                // The panel is first docked at the bottom.
                 DockPanelShowHide(this, new PanelCreationEventArgs(_multimediaManagersPanel,
                                                                     makeVisible,
                                                                     Properties.Resources.TabName,
                                                                     image,
-                                                                    AllowDockType.BottomLeft | AllowDockType.BottomRight,
+                                                                    AllowDockType.Bottom,
                                                                     MULTIMEDIA_MANAGER_PANEL_NAME));
             }
         }

@@ -1,6 +1,5 @@
 namespace Component.BibleTools.Controls
 {
-    using Bible.Common.Helper;
     using Source.BibleData;
     using System.Collections.Generic;
     using System.Globalization;

@@ -154,17 +154,17 @@ namespace Component.BibleTools.Controls
             StreamReader sr = null;
             try
             {
-                // Encoding.Default is the system ANSI code page, so the input is expected in that
-                // encoding rather than UTF-8.
-                sr = new StreamReader(textFile, Encoding.Default);
+                // The input is expected in the system ANSI code page (code page 0 once the code-page
+                // encodings are registered) rather than UTF-8.
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+                sr = new StreamReader(textFile, Encoding.GetEncoding(0));
                 string textToEncode = sr.ReadToEnd();
                 // Decoding must come before the split, because the decoder turns a control
                 // character into line breaks and "§" into the "=" used below.
                 textToEncode = DeCodeString(textToEncode);
 
-                // String.Trim returns a new string; the result is discarded, so leading and
-                // trailing whitespace stays in the text.
-                textToEncode.Trim();
+                // Leading and trailing whitespace is dropped before the text is split into lines.
+                textToEncode = textToEncode.Trim();
                 textToEncode = textToEncode.Replace("\r", "");
 
 

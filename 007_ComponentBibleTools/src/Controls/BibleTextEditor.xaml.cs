@@ -151,8 +151,8 @@ namespace Component.BibleTools.Controls
                 VerseText verse = this.LbChapterVerses.SelectedItem as VerseText;
                 if (verse != null)
                 {
-                    // A new section starts empty with type Normal.
-                    verse.TextParts.Add(new TextPart("", TextPartType.Normal));
+                    // A new section starts empty with type Text.
+                    verse.TextParts.Add(new TextPart("", TextPartType.Text));
                     this.LbVerseParts.ItemsSource = null;
                     this.LbVerseParts.ItemsSource = verse.TextParts;
                     this._documentChanged = true;
@@ -310,12 +310,16 @@ namespace Component.BibleTools.Controls
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            this._documentChanged = true;
+            // The bound part type is selected when the part is shown; only the user's choice is an edit.
+            if (((ComboBox)sender).IsKeyboardFocusWithin)
+                this._documentChanged = true;
         }
 
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            this._documentChanged = true;
+            // The bound part text is filled in when the part is shown; only typing is an edit.
+            if (((TextBox)sender).IsKeyboardFocusWithin)
+                this._documentChanged = true;
         }
 
         private void SaveValue()

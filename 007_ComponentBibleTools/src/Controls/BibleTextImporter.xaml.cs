@@ -1,6 +1,5 @@
 namespace Component.BibleTools.Controls
 {
-    using Bible.Common.Helper;
     using Microsoft.Win32;
     using Source.BibleData;
     using System;

@@ -34,22 +34,22 @@ namespace Component.BibleView.Controls
 
         public string ConfigurationTitle
         {
-            get { return Resources.ViewConfigurationTitle; }
+            get { return Properties.Resources.ViewConfigurationTitle; }
         }
 
         public string ShortcutButtonName
         {
-            get { return Resources.ViewConfigurationShortcutButtonName; }
+            get { return Properties.Resources.ViewConfigurationShortcutButtonName; }
         }
 
         public string HelpInformation
         {
-            get { return Resources.ViewConfigurationHelpInformation; }
+            get { return Properties.Resources.ViewConfigurationHelpInformation; }
         }
 
         public ImageSource HelpImage
         {
-            get { return CommonFunctions.GetImage(Resources.View_Clone32); }
+            get { return CommonFunctions.GetImage(Properties.Resources.View_Clone32); }
         }
 
         public DisplayConfiguration DisplayConfiguration
@@ -106,13 +106,13 @@ namespace Component.BibleView.Controls
         }
 
         /// <summary>
-        /// Accept and Apply share this path. The working copy becomes the applied configuration,
-        /// and then listeners are told.
+        /// Accept and Apply share this path. A copy of the working copy becomes the applied
+        /// configuration, and then listeners are told; later edits wait for the next Apply.
         /// </summary>
         private void SaveConfiguration()
         {
             // save to global configuration
-            _displayConfiguration = _tempDisplayConfiguration;
+            _displayConfiguration = _tempDisplayConfiguration.DeepCopy();
 
             // inform about config change
             if (DisplayConfigurationChanged != null)
@@ -174,10 +174,10 @@ namespace Component.BibleView.Controls
 
                 foreach (XElement textPart in textPartCollections)
                 {
-                    // Every TextPart needs a type attribute. An empty value means Plain.
+                    // Every TextPart needs a type attribute. An empty value means Text.
                     // Enum.Parse is case-sensitive and throws on an unknown name.
                     string type = textPart.Attribute("type").Value;
-                    TextPartType tpType = TextPartType.Plain;
+                    TextPartType tpType = TextPartType.Text;
                     if (!string.IsNullOrEmpty(type))
                         tpType = (TextPartType)Enum.Parse(typeof(TextPartType), type);
 
@@ -187,7 +187,7 @@ namespace Component.BibleView.Controls
                     switch (tpType)
                     {
                         case TextPartType.MidTextTitle:
-                        case TextPartType.ExtraInfo:
+                        case TextPartType.ExtraInfoText:
                             break;
                         default:
                             if (isFirstPartOfVerse)
@@ -229,16 +229,16 @@ namespace Component.BibleView.Controls
                             var titleMidTextParagraph = CreateMidTileParagraph(textPart.Value);
                             _rtfRowView.Document.Blocks.Add(titleMidTextParagraph);
                             break;
-                        case TextPartType.ExtraInfo:
+                        case TextPartType.ExtraInfoText:
                             var extraInfoParagraph = CreateExtraInfoParagraph(textPart.Value);
                             _rtfRowView.Document.Blocks.Add(extraInfoParagraph);
                             break;
-                        case TextPartType.JesusWord:
+                        case TextPartType.JesusWords:
                             // Red-letter parts keep their own font even in a selected verse. Only
-                            // Plain parts switch to the selection font.
+                            // Text parts switch to the selection font.
                             versePargraph.Inlines.Add(PrepareRun(textPart.Value, _tempDisplayConfiguration.JesusWordFont));
                             break;
-                        case TextPartType.Plain:
+                        case TextPartType.Text:
                         default:
                             if (isSelected)
                             {

@@ -137,8 +137,8 @@ namespace Component.Images.DockPanels
 
         if (File.Exists(configFile))
         {
-          // An existing catalog is used as it is. Its files are not renamed, its subfolders are
-          // not scanned here, and it is marked so saving leaves it alone.
+          // An existing catalog is used as it is. Its files are not renamed, and it is marked so
+          // saving leaves it alone.
           sourceFileLocation.LocalImagesGroups = Serialization.XmlDeserialize<Collection<BaseFileItem>>(configFile);
           sourceFileLocation.LoadedFromConfiguration = true;
         }
@@ -205,11 +205,11 @@ namespace Component.Images.DockPanels
             imageItem.ChildGroups.Add(sourceFile);
             index++;
           }
-
-          // Subfolders are catalogued by this recursive call. Each becomes its own
-          // SourceFileLocation in LocalFiles.
-          GetImagesFiles(imagePath);
         }
+
+        // Subfolders are catalogued by this recursive call, whether this folder's catalog was read
+        // or scanned. Each becomes its own SourceFileLocation in LocalFiles.
+        GetImagesFiles(imagePath);
 
         // Folders that produced no items, or a catalog that deserialized to null, are left out and
         // never saved.
@@ -307,8 +307,8 @@ namespace Component.Images.DockPanels
             string.Format("{0} {1} {2}", Properties.Resources.OpenText, currentImages.ItemType, currentImages.Name),
             MessageType.Information);
 
-          // The file location becomes the document's unique identifier. Maps open as map
-          // documents, drawings and pictures as image documents.
+          // The file location becomes the document's unique identifier. Maps open as ImageData
+          // documents, drawings and pictures as Image documents.
           switch (currentImages.ItemType)
           {
             case ItemType.Map:
@@ -317,7 +317,7 @@ namespace Component.Images.DockPanels
                 new OpenImageDocumentEventArgs(
                   currentImages.FileLocation,                 // uniqueIdentifier
                   Properties.Resources.ModuleName,            // documentTitle
-                  DocumentType.Map,                           // DocumentType
+                  DocumentType.ImageData,                     // DocumentType
                   currentImages.Name,                         // header
                   CommonFunctions.GetImage(Properties.Resources.ImagesManager16),
                   currentImages.Description,                  // toolTip

@@ -42,6 +42,11 @@ namespace Component.ImageViewer.Properties {
                 return ResourceManager.GetString("ButtonHeaderNewImageViewerToolTip", resourceCulture);
             }
         }
+        public static string ComponentViewName {
+            get {
+                return ResourceManager.GetString("ComponentViewName", resourceCulture);
+            }
+        }
         public static string FailedToReadConfigMessageText {
             get {
                 return ResourceManager.GetString("FailedToReadConfigMessageText", resourceCulture);

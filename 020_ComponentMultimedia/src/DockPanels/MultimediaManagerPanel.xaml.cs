@@ -186,9 +186,9 @@ namespace Component.Multimedia.DockPanels
 
                         index2++;
                     }
-                    // Recursive for subdirectories
-                    GetMultimediaFiles(subDirectory);
                 }
+                // Recursive for subdirectories, whether this folder's catalogue was read or built
+                GetMultimediaFiles(subDirectory);
                 // Folders that produced no groups are not kept, so no catalogue is written for
                 // them.
                 if (configuration.LocalMultimediaGroups != null &&
