@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 
 using Bible.Common;
 using Bible.Common.Actions;
-using Bible.Common.Log;
 
 using Bible.Module.Common.Plugin;
 using Bible.Module.Common.Plugin.Commands;
@@ -252,7 +251,7 @@ namespace Component.TextReader
                 {
                     // Because && binds tighter than ||, a verse document needs a BibleInfo source,
                     // but a string document is accepted with any source.
-                    if ( ( e.CommandTypeToExtend == CommandToExtendType.Context ) && 
+                    if ( ( e.CommandTypeToExtend == CommandToExtendType.ContextMenu ) && 
                          ( e.Document != null ) && 
                         ((e.Document is VerseNumber || e.Document is VerseRange ||
                           e.Document is VerseRangeCollection) && e.DocumentSource is BibleInfo

@@ -12,7 +12,6 @@ namespace Component.WelcomeView
 	using Bible.Common.XML;
 	using Bible.Module.Common.Plugin;
 	using Bible.Module.Common.Plugin.Commands;
-	using Bible.Module.Common.Properties;
 	using Component.WelcomeView.Data;
 	using Component.WelcomeView.DockPanels;
 
@@ -118,7 +117,7 @@ namespace Component.WelcomeView
 					viewCommandItem.DynamicButtonDescription = new ToolButtonDefinition();
 					viewCommandItem.DynamicButtonDescription.Width = 60;
 					viewCommandItem.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
-					viewCommandItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageText;
+					viewCommandItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
 					viewCommandItem.DynamicButtonDescription.IsToggleable = true;
 					viewCommandItem.DynamicButtonDescription.Header = Component.WelcomeView.Properties.Resources.ButtonHeader;
 					viewCommandItem.ToolTip = Component.WelcomeView.Properties.Resources.ButtonToolTip;
@@ -193,6 +192,7 @@ namespace Component.WelcomeView
 			if (_welcomeViewPanel == null)
 			{
 				_welcomeViewPanel = new WelcomePanelView();
+				_welcomeViewPanel._chkDoNotShowAnyMore.IsChecked = _configuration.ShowAtStartup;
 				// Subscribed once, when the panel is created. After that, the panel itself can
 				// change the startup setting.
 				_welcomeViewPanel.ShowAtStartup += _welcomeViewPanel_ShowAtStartup;
@@ -209,7 +209,7 @@ namespace Component.WelcomeView
 				panelImage.Source = CommonFunctions.GetImage(Component.WelcomeView.Properties.Resources.WelcomeView16);
 				panelImage.Stretch = System.Windows.Media.Stretch.None;
 				panelImage.EndInit();
-				DockPanelShowHide(this, new PanelCreationEventArgs(_welcomeViewPanel, makeVisible, Component.WelcomeView.Properties.Resources.ViewName, panelImage, Bible.Module.Common.Plugin.AllowDockType.Float, WELCOME_PANEL_NAME));
+				DockPanelShowHide(this, new PanelCreationEventArgs(_welcomeViewPanel, makeVisible, Component.WelcomeView.Properties.Resources.ViewName, panelImage, Bible.Module.Common.Plugin.AllowDockType.Document, WELCOME_PANEL_NAME));
 			}
 		}
 

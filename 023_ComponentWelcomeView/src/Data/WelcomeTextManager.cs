@@ -253,14 +253,12 @@ namespace Component.WelcomeView.Data
 					Component.WelcomeView.Properties.Resources.ModuleName,
 					Component.WelcomeView.Properties.Resources.TryingToUpgradeDataSourceMessage,
 					MessageType.Warning);
-				SqlCeDataManagerSupport.UpgradeDatabase(DataSource);
+				return SqlCeDataManagerSupport.UpgradeDatabase(DataSource);
 			}
 			catch
 			{
 				return false;
 			}
-
-			return true;
 		}
 
 		/// <summary>

@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using Bible.Common;
 using Bible.Common.Actions;
 using Bible.Common.Data;
-using Bible.Module.Common.DockPanels;
 using Component.WelcomeView.Data;
 using Component.WelcomeView.Properties;
 using Source.BibleData;
@@ -70,12 +69,12 @@ namespace Component.WelcomeView.DockPanels
                         MessengerInfoMessage.SendMessage(
                             Properties.Resources.ModuleName,
                             String.Format(Properties.Resources.OpenMessageText, verseRange.ToString(false)),
-                            MessageType.Informational);
+                            MessageType.Information);
 
                         OpenBibleDocumentEventArgs eventArgs = new OpenBibleDocumentEventArgs(
                             verseRange.VerseFrom,
                             Properties.Resources.ModuleName,
-                            DocumentType.PestleView,
+                            DocumentType.BibleVerse,
                             verseRange.ToString(false),
                             CommonFunctions.GetImage(Properties.Resources.WelcomeView16),
                             null,
@@ -126,7 +125,7 @@ namespace Component.WelcomeView.DockPanels
         private void GetWelcomeText()
         {
             WelcomeText wt = WelcomeTextManager.GetRandomWelcomeTextLocation();
-            if (SettingsBucket.DataBucket.ContainsKey("SelectedBibles"))
+            if (wt != null && SettingsBucket.DataBucket.ContainsKey("SelectedBibles"))
             {
                 Collection<BibleInfo> bibles = (Collection<BibleInfo>)SettingsBucket.DataBucket["SelectedBibles"];
                 // Assumes ChapterVerseSeparator is stored whenever SelectedBibles is.
@@ -162,8 +161,8 @@ namespace Component.WelcomeView.DockPanels
             }
             else
             {
-                // Only a missing SelectedBibles key clears the panel; an empty collection leaves
-                // the previous passage in place.
+                // No passage or a missing SelectedBibles key clears the panel; an empty collection
+                // leaves the previous passage in place.
                 this.txtWordForToday.Text = "";
                 this.hlVerseText.Inlines.Clear();
             }
