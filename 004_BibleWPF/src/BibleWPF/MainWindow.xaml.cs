@@ -856,7 +856,7 @@ namespace BibleWPF
             TimeSpan diff = endTime - _startupTime;
             // Time from field initialisation to the end of Loaded; minutes only, so a start of one
             // hour or more wraps around.
-            MessengerInfoMessage.SendMessage(this, new InfoMessageEventArgs(String.Format("Startup time: 0:{0}:{1}:{2}", diff.Minutes, diff.Seconds, diff.Milliseconds), MessageType.Info));
+            MessengerInfoMessage.SendMessage(this, new InfoMessageEventArgs(String.Format("Startup time: 0:{0}:{1}:{2}", diff.Minutes, diff.Seconds, diff.Milliseconds), MessageType.Information));
         }
 
         /// <summary>
@@ -1028,7 +1028,7 @@ namespace BibleWPF
                             BaseDockPanelProxy panelProxy = plugin as BaseDockPanelProxy;
                             if (panelProxy != null)
                             {
-                                panelProxy.ActiveDocumentChange(pPane.CurrentDocument, pane.IsActiveContent);
+                                panelProxy.ActiveDocumentChange(pPane.CurrentDocument, pane.IsActiveDocument);
                             }
                         }
                     }

@@ -164,10 +164,9 @@ namespace BibleWPF.Controls
         private void SettingsBucketBucket_SettingsBucketChanged(object sender, SettingsBucketChangedEvantArgs e)
         {
             // Removal of the key is ignored, so the panel list keeps its last size.
-            if (e.ActionType == SettingsBucketActionType.Add ||
-                    e.ActionType == SettingsBucketActionType.Clear ||
-                    e.ActionType == SettingsBucketActionType.Insert ||
-                    e.ActionType == SettingsBucketActionType.Update)
+            if (e.ActionType == SettingsBucketActionType.add ||
+                    e.ActionType == SettingsBucketActionType.clearAll ||
+                    e.ActionType == SettingsBucketActionType.change)
             {
                 switch (e.Key)
                 {
