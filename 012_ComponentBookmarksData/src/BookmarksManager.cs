@@ -8,7 +8,6 @@ using Bible.Common;
 using System.IO;
 using Bible.Common.Data;
 using System.Transactions;
-using Bible.UI;
 using Bible.Data.Common;
 
 namespace Component.Bookmarks.Data
@@ -134,7 +133,7 @@ namespace Component.Bookmarks.Data
             {
                 // Reports the failure and keeps any bookmarks already added, so the group may be
                 // partly filled.
-                MessengerInfoMessage.SendMessage("Bookmark Reader", string.Format("Failed to read bookmark for group {0}", group.Name));
+                MessengerInfoMessage.SendMessage("Bookmark Reader", string.Format("Failed to read bookmark for group {0}", group.Name), MessageType.Error);
             }
         }
 

@@ -184,7 +184,7 @@ namespace Component.CommentaryTools
 			_toolStrips.Add(toolStrip);
             // The strip is added to the collection before it is filled in, so it must be fully set
             // up before the host reads ToolStrips.
-            toolStrip.ToolGroupType = ToolGroupType.SetOfAll;
+            toolStrip.ToolGroupType = ToolGroupType.Tools;
 			toolStrip.ToolGroups = new Collection<ToolGroup>();
 
 			var toolGroup = new ToolGroup { Name = Resources.ToolGroupName };
@@ -200,7 +200,7 @@ namespace Component.CommentaryTools
 			                      		                           	{
 			                      		                           		Width = 50,
 			                      		                           		ImagePosition = ButtonImagePosition.Right,
-			                      		                           		PartVisibility = ButtonPartVisibility.OnlySmallImage,
+			                      		                           		PartVisibility = ButtonPartVisibility.Either,
                                                                         IsToggleable = false,
                                                                         Header = Resources.CommentaryEditorButtonHeaderText,
 			                      		                           	},
@@ -235,7 +235,7 @@ namespace Component.CommentaryTools
 		                                                                    {
 		                                                                        Width = 50,
 		                                                                        ImagePosition = ButtonImagePosition.Right,
-		                                                                        PartVisibility = ButtonPartVisibility.OnlySmallImage,
+		                                                                        PartVisibility = ButtonPartVisibility.Either,
 		                                                                        IsToggleable = false,
 		                                                                        Header = Resources.CommentaryConverterButtonHeaderText,
 		                                                                    },

@@ -121,7 +121,7 @@ namespace Component.DictionaryTools
             // The strip is added before its groups are filled, so the collection holds a strip
             // that is still being set up until this method returns.
             this._toolStrips.Add(commandStrip);
-            commandStrip.ToolGroupType = ToolGroupType.FileOperations;
+            commandStrip.ToolGroupType = ToolGroupType.Tools;
             commandStrip.ToolGroups = new Collection<ToolGroup>();
 
             ToolGroup toolGroup = new ToolGroup();
@@ -133,8 +133,8 @@ namespace Component.DictionaryTools
             CommandToolItem commandToolItemEditor = new CommandToolItem();
             commandToolItemEditor.DynamicButtonDescription = new ToolButtonDefinition();
             commandToolItemEditor.DynamicButtonDescription.Width = 50;
-            commandToolItemEditor.DynamicButtonDescription.ImagePosition = ButtonImagePosition.BelowText;
-            commandToolItemEditor.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+            commandToolItemEditor.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Bottom;
+            commandToolItemEditor.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             commandToolItemEditor.DynamicButtonDescription.IsToggleable = false;
 
             commandToolItemEditor.DynamicButtonDescription.Header = Resources.DictionaryEditorButtonHeader;
@@ -157,8 +157,8 @@ namespace Component.DictionaryTools
             CommandToolItem commandToolItemConvert = new CommandToolItem();
             commandToolItemConvert.DynamicButtonDescription = new ToolButtonDefinition();
             commandToolItemConvert.DynamicButtonDescription.Width = 50;
-            commandToolItemConvert.DynamicButtonDescription.ImagePosition = ButtonImagePosition.BelowText;
-            commandToolItemConvert.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Both;
+            commandToolItemConvert.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Bottom;
+            commandToolItemConvert.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             commandToolItemConvert.DynamicButtonDescription.IsToggleable = false;
 
             commandToolItemConvert.DynamicButtonDescription.Header = Resources.DictionaryConverterButtonHeader;

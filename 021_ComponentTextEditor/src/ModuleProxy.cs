@@ -98,7 +98,9 @@ namespace Component.TextEditor
         }
         public override void WindowClosing(Control window)
         {
+            _currentEditor = window as BibleRichTextBox;
             SaveDocumentChanges();
+            _currentEditor = null;
         }
         #endregion
 
@@ -132,13 +134,13 @@ namespace Component.TextEditor
                             Name = "_internalTextEditor"
                         };
                 
-                // The editor panel can only float, not dock, and is registered under
+                // The editor panel opens as a document and is registered under
                 // EDITOR_PANEL_NAME.
                 DockPanelShowHide(this, new PanelCreationEventArgs(_currentEditor,
                     makeVisible,
                                                                    Resources.TabName,
                                                                    img,
-                                                                   AllowDockType.Float,
+                                                                   AllowDockType.Document,
                                                                    EDITOR_PANEL_NAME,
                     true));
     
@@ -187,7 +189,7 @@ namespace Component.TextEditor
             // Only contextual requests for verses, verse ranges, book references, book elements or
             // plain strings get the menu item; BookReference has no case of its own in the click
             // handler and falls to the default, which uses the request's Text.
-            if (e.CommandTypeToExtend == CommandToExtendType.Contextual && e.Document != null &&
+            if (e.CommandTypeToExtend == CommandToExtendType.ContextMenu && e.Document != null &&
                 (e.DocumentType == DocumentType.BibleVerse || 
                 e.DocumentType == DocumentType.BibleVerseRange ||
                 e.DocumentType == DocumentType.BibleVerseRangeCollection ||
@@ -418,7 +420,7 @@ namespace Component.TextEditor
                                                                },
                                                            new SupportedCommand
                                                                {
-                                                                   SupportedCommandType = CommandType.DocumentNew,
+                                                                   SupportedCommandType = CommandType.New,
                                                                    QueryEnableCommmand = QueryEnableCommmand,
                                                                    ExecuteCommand = CreateDocumentCallbackFunction
                                                                }
@@ -504,7 +506,7 @@ namespace Component.TextEditor
                     case CommandType.Print:
                     case CommandType.Copy:
                         return _currentEditor != null && _currentEditor.IsEnabled;
-                    case CommandType.DocumentNew:
+                    case CommandType.New:
                         return true;
                 }
             }

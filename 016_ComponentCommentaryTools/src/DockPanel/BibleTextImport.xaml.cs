@@ -122,7 +122,7 @@ namespace Component.CommentaryTools.DockPanel
             }
             catch (Exception ex)
             {
-                Actions.MessengerInfoMessage.SendExceptionMessage(
+                Bible.Common.Actions.MessengerInfoMessage.SendExceptionMessage(
                     this, string.Format(Properties.Resources.FailedToImportCommentaryMessage, _txtFilePath.Text.Trim()), ex);
             }
 
@@ -147,6 +147,43 @@ namespace Component.CommentaryTools.DockPanel
         private void _btnCancel_Click(object sender, RoutedEventArgs e)
         {
             Close();
+        }
+
+        /// <summary>
+        /// Stores one comment per body line. After decoding, a line has the form code=text, where
+        /// code is the nine-digit verse code of the comment's first verse (the same line form as
+        /// the Bible text files). Progress is reported every 50 lines.
+        /// </summary>
+        private void ImportTextFile(Source.CommentaryData.CommentaryInfo commentaryInfo, string commentaryText)
+        {
+            commentaryText = commentaryText.Trim().Replace("\r", "");
+            string[] lines = commentaryText.Split('\n');
+
+            int loopTo = lines.Length;
+            for (int loopIndex = 0; loopIndex < loopTo; loopIndex++)
+            {
+                // Lines of 10 characters or fewer (a code and "=" at most) hold no comment.
+                if (lines[loopIndex].Length > 10)
+                {
+                    // Only the first "=" ends the code; the comment text may hold more of them.
+                    int separatorIndex = lines[loopIndex].IndexOf('=');
+                    string startLocation = lines[loopIndex].Substring(0, separatorIndex);
+                    string singleComment = lines[loopIndex].Substring(separatorIndex + 1);
+
+                    // ParseLocation replaces the text only where a reference leads it.
+                    Source.CommentaryData.Comment comment = new Source.CommentaryData.Comment();
+                    comment.CommentText = singleComment;
+                    ParseLocation(startLocation, singleComment, comment);
+
+                    // An empty CommentId makes the data layer store it as a new comment.
+                    commentaryInfo.UpdateComment(comment);
+                }
+                if (loopIndex % 50 == 0)
+                {
+                    ImportProgress(loopIndex * 100 / loopTo);
+                    CommonFunctions.DoEvents();
+                }
+            }
         }
 
         /// <summary>

@@ -268,6 +268,27 @@ namespace Component.CommentaryTools.DockPanel
             this.ReadNewComments();
         }
 
+        private void AddComment_Click(object sender, RoutedEventArgs e)
+        {
+            // The tabs hold a list only while a commentary and a verse are chosen.
+            if (this.tbComments.ItemsSource != null)
+            {
+                // The new comment covers the chosen verse. Its id is given here so that it keeps
+                // its own place among the pending edits; it is saved with the other shown comments.
+                var newComment = new Comment();
+                newComment.CommentId = Guid.NewGuid();
+                newComment.Location = new VerseRangeCollection();
+                newComment.Location.Add(new VerseRange(new VerseNumber(((VerseText)this.cmbVerse.SelectedItem).Location)));
+                var newComments = this.tbComments.ItemsSource as Collection<Comment>;
+                newComments.Add(newComment);
+                this.tbComments.ItemsSource = null;
+                this.tbComments.ItemsSource = newComments;
+                this.tbComments.SelectedItem = newComment;
+
+                this.SetStateOfCommentButtons(newComments);
+            }
+        }
+
         private void DeleteComment_Click(object sender, RoutedEventArgs e)
         {
             if (this.tbComments.SelectedItem != null)
@@ -275,6 +296,8 @@ namespace Component.CommentaryTools.DockPanel
                 // Record the deletion before removing the comment from the tab list, since
                 // SelectedItem changes once the item is removed.
                 _commentsToDelete.Add(this.tbComments.SelectedItem as Comment);
+                // An edit stashed on an earlier visit would otherwise write the comment back.
+                _modifiedComments.Remove(this.tbComments.SelectedItem as Comment);
                 var newComments = this.tbComments.ItemsSource as Collection<Comment>;
                 newComments.Remove(this.tbComments.SelectedItem as Comment);
                 // ItemsSource is a plain Collection<Comment>, so the view is rebound to show the
@@ -311,6 +334,8 @@ namespace Component.CommentaryTools.DockPanel
                 // comments to the pending edits.
                 foreach (Comment singleComment in newComments)
                 {
+                    // A comment waiting for deletion is not stashed, so saving does not write it back.
+                    if (_commentsToDelete.FirstOrDefault(c => c.CommentId == singleComment.CommentId) != null) continue;
                     // if there is already a modified comment inside the storage 
                     // remove it from the list and add the updated one 
                     var commentFromSaveList = _modifiedComments.FirstOrDefault(c => c.CommentId == singleComment.CommentId);

@@ -98,6 +98,8 @@ namespace Component.DictionaryTools.DockPanel
 
         private void cmbDictionaries_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Ignores the change made below when a switch is cancelled.
+            if (_isChangingDictionary) return;
             // Any switch away from a selected dictionary prompts, even without pending changes.
             if (e.RemovedItems != null && e.RemovedItems.Count > 0)
             {
@@ -121,8 +123,11 @@ namespace Component.DictionaryTools.DockPanel
                         break;
                     case MessageBoxResult.Cancel:
                     default:
-                        // Setting Handled does not revert the combo box, so the new dictionary
-                        // stays selected while the edits remain pending.
+                        // The switch is undone, so the pending edits stay with the dictionary
+                        // they were made in.
+                        _isChangingDictionary = true;
+                        cmbDictionaries.SelectedItem = e.RemovedItems[0];
+                        _isChangingDictionary = false;
                         e.Handled = true;
                         return;
                 }
