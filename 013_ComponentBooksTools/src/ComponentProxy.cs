@@ -87,7 +87,7 @@ namespace Component.BooksTools
 			_toolStrips.Add(toolStrip);
 			// The strip is added to the list before it is filled; it is the same instance, so
 			// later changes still show in ToolStrips.
-			toolStrip.ToolGroupType=ToolGroupType.TextualToolGroup;
+			toolStrip.ToolGroupType=ToolGroupType.Tools;
 			toolStrip.ToolGroups=new Collection<ToolGroup>();
 			var toolGroup=new ToolGroup() { Name=Properties.Resources.BooksToolsGroupName };
 			toolStrip.ToolGroups.Add(toolGroup);
@@ -95,8 +95,8 @@ namespace Component.BooksTools
 			var toolItem=new CommandToolItem();
 			toolItem.DynamicButtonDescription=new ToolButtonDefinition();
 			toolItem.DynamicButtonDescription.Width=50;
-			toolItem.DynamicButtonDescription.ImagePosition=ButtonImagePosition.ImageOnLeftTextOnRight;
-			toolItem.DynamicButtonDescription.PartVisibility=ButtonPartVisibility.TextAndImage;
+			toolItem.DynamicButtonDescription.ImagePosition=ButtonImagePosition.Left;
+			toolItem.DynamicButtonDescription.PartVisibility=ButtonPartVisibility.IconAndText;
 			toolItem.DynamicButtonDescription.IsToggleable=false;
 			toolItem.DynamicButtonDescription.Header=Properties.Resources.BooksEditorButtonHeader;
 			toolItem.ToolTip=Properties.Resources.BooksEditorButtonTooltipText;
@@ -117,8 +117,8 @@ namespace Component.BooksTools
 			toolItem=new CommandToolItem();
 			toolItem.DynamicButtonDescription=new ToolButtonDefinition();
 			toolItem.DynamicButtonDescription.Width=50;
-			toolItem.DynamicButtonDescription.ImagePosition=ButtonImagePosition.ImageOnLeftTextOnRight;
-			toolItem.DynamicButtonDescription.PartVisibility=ButtonPartVisibility.TextAndImage;
+			toolItem.DynamicButtonDescription.ImagePosition=ButtonImagePosition.Left;
+			toolItem.DynamicButtonDescription.PartVisibility=ButtonPartVisibility.IconAndText;
 			toolItem.DynamicButtonDescription.IsToggleable=false;
 			toolItem.DynamicButtonDescription.Header=Properties.Resources.BooksConverterButtonHeader;
 			toolItem.ToolTip=Properties.Resources.BooksConverterButtonTooltipText;

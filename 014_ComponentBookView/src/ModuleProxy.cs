@@ -24,7 +24,7 @@ namespace Component.BookView
     /// Add-in entry point that owns the view styles found at startup, the toolbar strips and the
     /// per-user settings, and routes book-open messages to the active ViewDocument.
     /// </summary>
-    public class ModuleProxy : BaseDockPanelProxy, IPluginModule, IPluginInfo, IToolCommands, ISubPluginInfo, ISupportedCommonCommands
+    public class ModuleProxy : BaseDockPanelProxy, IPluginModule, IPluginInfo, IToolCommands, ISubPluginInfo, ISupportedCommonCommands, IConfigurableComponent
     {
         #region Private constants
         private const string CONFIGURATION_FILE = "Component.BookView.xml";
@@ -34,6 +34,7 @@ namespace Component.BookView
 
         #region Private members
         private Objects.ViewDocument _viewDocument;
+        private Collection<Objects.ViewDocument> _viewDocuments = new Collection<Objects.ViewDocument>();
         private Collection<CommandStrip> _toolStrips;
         private Collection<IConfigurationPage> _configurationPages;
         private ArrayList _viewPlugins;
@@ -123,6 +124,7 @@ namespace Component.BookView
             // ActivatingButton is wired into them.
             CreateToolStrips();
             _viewDocument = new Objects.ViewDocument();
+            _viewDocuments.Add(_viewDocument);
             _viewDocument.DisplayConfiguration = this.BookViewConfiguration.BookViewDefenition;
             // This static event keeps this instance reachable for as long as the messenger holds
             // the handler.
@@ -188,7 +190,7 @@ namespace Component.BookView
                 }
                 // VIEW_MANAGER_PANEL_NAME is the panel name passed on to the host with every show
                 // or hide request.
-                DockPanelShowHide(this, new PanelCreationEventArgs(viewContainer, makeVisible, Resources.TabName, control, AllowDockType.DockableVertical, VIEW_MANAGER_PANEL_NAME, true));
+                DockPanelShowHide(this, new PanelCreationEventArgs(viewContainer, makeVisible, Resources.TabName, control, AllowDockType.Document, VIEW_MANAGER_PANEL_NAME, true));
             }
         }
         /// <summary>
@@ -240,7 +242,7 @@ namespace Component.BookView
             strip.LocationDesiredSequence = 1;
             strip.LocationDesiredRow = 0;
             _toolStrips.Add(strip);
-            strip.ToolGroupType = ToolGroupType.VerticalButtons;
+            strip.ToolGroupType = ToolGroupType.BooksBrowser;
             strip.ToolGroups = new Collection<ToolGroup>();
             ToolGroup newViewStripGroup = new ToolGroup();
             newViewStripGroup.Name = Resources.NewViewToolGroupName;
@@ -249,8 +251,8 @@ namespace Component.BookView
             CommandToolItem buttonItem = new CommandToolItem();
             buttonItem.DynamicButtonDescription = new ToolButtonDefinition();
             buttonItem.DynamicButtonDescription.Width = 50;
-            buttonItem.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageOnlyRender;
-            buttonItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ButtonPartBoth;
+            buttonItem.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+            buttonItem.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             buttonItem.DynamicButtonDescription.IsToggleable = false;
             buttonItem.DynamicButtonDescription.Header = Resources.ButtonHeaderNewBookView;
             buttonItem.ToolTip = Resources.ButtonHeaderNewBookViewToolTip;
@@ -283,7 +285,7 @@ namespace Component.BookView
             strip.LocalConfiguration.DesiredHeight = (double)620;
             strip.LocalConfiguration.DesiredWidth = (double)620;
             strip.LocalConfiguration.HelpImage = null;
-            strip.LocalConfiguration.ConfigurationFor = ConfigurationForType.Current;
+            strip.LocalConfiguration.ConfigurationFor = ConfigurationForType.Component;
             // Reading ConfigurationPages builds a new BookViewConfig page and subscribes a new
             // change handler each time it is read.
             strip.LocalConfiguration.ConfigurationPages = ConfigurationPages;
@@ -302,9 +304,10 @@ namespace Component.BookView
         private void configurationControl_DisplayConfigurationChanged(object sender, DisplayConfigurationChangedEventArgs e)
         {
             // Replaces the stored definition, so it is written out on Closing. Assigning
-            // DisplayConfiguration also refreshes every view.
+            // DisplayConfiguration also refreshes every view of every document.
             this.BookViewConfiguration.BookViewDefenition = e.Configuraiton;
-            _viewDocument.DisplayConfiguration = this.BookViewConfiguration.BookViewDefenition;
+            foreach (Objects.ViewDocument document in _viewDocuments)
+                document.DisplayConfiguration = this.BookViewConfiguration.BookViewDefenition;
          }
         #endregion
 
@@ -330,14 +333,14 @@ namespace Component.BookView
 
         #region Open Book
         /// <summary>
-        /// Only Bible documents are handled. Any failure, such as a non-BookLocation document, is
+        /// Only book references are handled. Any failure, such as a non-BookLocation document, is
         /// reported through the messenger and not thrown.
         /// </summary>
         public void MessengerOpenDocument_OpenDocument(object sender, OpenDocumentEventArgs oa) {
-            if (oa.Type.Equals(DocumentType.Bible)){
+            if (oa.Type.Equals(DocumentType.BookReference)){
                 try{
             		string str = ((BookLocation)oa.Document).GetBookInfo().Title;
-                    MessengerInfoMessage.SendMessage(this, Resources.OpenMessageText + " " + str, MessageType.Event);
+                    MessengerInfoMessage.SendMessage(this, Resources.OpenMessageText + " " + str, MessageType.Information);
                     CreateOrShowHideView(true);
                     if (_viewDocument != null) {
                         _viewDocument.ShowBookText(oa);
@@ -368,6 +371,7 @@ namespace Component.BookView
             if (_viewPlugins.Count > 0) {
                 // Create a new view document to be used in this window.
                 _viewDocument = new Objects.ViewDocument();
+                _viewDocuments.Add(_viewDocument);
                 _viewDocument.DisplayConfiguration = this.BookViewConfiguration.BookViewDefenition;
                 _viewDocument.CreateViewContainer(_currentViewType);
                 CreateOrShowHideView(true);

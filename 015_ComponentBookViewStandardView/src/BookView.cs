@@ -128,8 +128,8 @@ namespace Component.BookView.StandardView
                     this._viewPanelShowHide = new CommandToolItem();
                     this._viewPanelShowHide.DynamicButtonDescription = new ToolButtonDefinition();
                     this._viewPanelShowHide.DynamicButtonDescription.Width = 50;
-                    this._viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.ImageLeft;
-                    this._viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ImageVisible;
+                    this._viewPanelShowHide.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Left;
+                    this._viewPanelShowHide.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.Either;
                     this._viewPanelShowHide.DynamicButtonDescription.IsToggleable = true;
                     this._viewPanelShowHide.DynamicButtonDescription.Header = Properties.Resources.ComponentViewName;
                     this._viewPanelShowHide.ToolTip = Properties.Resources.ComponentViewName;
@@ -313,7 +313,7 @@ namespace Component.BookView.StandardView
 
                             Source.BookData.ChapterText tttt2 = new Source.BookData.ChapterText();
                             tttt2.Text = string.Format("{0} - {1}", this._viewDisplayArgs.TheBookLocation.GetBookInfo().Authors, this._viewDisplayArgs.TheBookLocation.GetBookInfo().Title);
-                            tttt2.Type = Source.BookData.BookTextType.Header;
+                            tttt2.Type = Source.BookData.BookTextType.ChapterHeader;
                             Run runHeader = this.PrepareRun(tttt2.Text, this.DisplayConfiguration.ChapterHeaderFont);
                             // Each run carries its ChapterText in Tag. The quote pass reads it to
                             // pick a style by text type, and the context menu reads it to find the
@@ -346,10 +346,10 @@ namespace Component.BookView.StandardView
                             Run run = null;
                             switch (chapterText.Type)
                             {
-                                case Source.BookData.BookTextType.Footer:
+                                case Source.BookData.BookTextType.ChapterFooter:
                                     run = this.PrepareRun(chapterText.Text, this.DisplayConfiguration.ChapterFooterFont);
                                     break;
-                                case Source.BookData.BookTextType.Header:
+                                case Source.BookData.BookTextType.ChapterHeader:
                                     run = this.PrepareRun(chapterText.Text, this.DisplayConfiguration.ChapterHeaderFont);
                                     break;
                                 case Source.BookData.BookTextType.ChapterTitle:
@@ -357,7 +357,7 @@ namespace Component.BookView.StandardView
                                     paragraph.Padding = new System.Windows.Thickness(0, 10, 0, 10);
                                     break;
 
-                                case Source.BookData.BookTextType.ChapterInfo:
+                                case Source.BookData.BookTextType.InfoText:
                                     run = this.PrepareRun(chapterText.Text, this.DisplayConfiguration.ChapterInfoTextFont);
                                     break;
 
@@ -409,7 +409,7 @@ namespace Component.BookView.StandardView
                         paragraph1.Margin = new System.Windows.Thickness(0, 10, 0, 10);
                         ttt = new Source.BookData.ChapterText();
                         ttt.Text = this._viewDisplayArgs.TheBookLocation.GetBookInfo().Copyright;
-                        ttt.Type = Source.BookData.BookTextType.Footer;
+                        ttt.Type = Source.BookData.BookTextType.ChapterFooter;
 
                         run2 = this.PrepareRun(ttt.Text, this.DisplayConfiguration.ChapterFooterFont);
                         run2.Tag = ttt;
@@ -544,7 +544,7 @@ namespace Component.BookView.StandardView
 
                                         continue;
 
-                                    case Source.BookData.BookTextType.ChapterInfo:
+                                    case Source.BookData.BookTextType.InfoText:
                                         if (this.DisplayConfiguration.QuoteFont.BacgroundColour != null)
                                         {
                                             textRange1.ApplyPropertyValue(TextBlock.BackgroundProperty, new SolidColorBrush(this.DisplayConfiguration.QuoteFont.BacgroundColour.Value));
@@ -557,8 +557,8 @@ namespace Component.BookView.StandardView
 
                                         continue;
 
-                                    case Source.BookData.BookTextType.Header:
-                                    case Source.BookData.BookTextType.Footer:
+                                    case Source.BookData.BookTextType.ChapterHeader:
+                                    case Source.BookData.BookTextType.ChapterFooter:
                                         continue;
 
                                     default:
@@ -713,11 +713,11 @@ namespace Component.BookView.StandardView
 
         private void _rtfBookView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            // Only selections under 100 characters are opened as command text. An empty selection
-            // also passes this check.
+            // Only selections under 100 characters are opened as a String document. An empty
+            // selection also passes this check.
             if (this._rtfBookView.Selection.Text.Length < 100)
             {
-                MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(this._rtfBookView.Selection.Text, this.ModuleName, DocumentType.CommandText, this._rtfBookView.Selection.Text, this.ModuleImage, null, false, null));
+                MessengerOpenDocument.Open(this, new OpenDocumentEventArgs(this._rtfBookView.Selection.Text, this.ModuleName, DocumentType.String, this._rtfBookView.Selection.Text, this.ModuleImage, null, false, null));
             }
 
             return;
@@ -791,7 +791,7 @@ namespace Component.BookView.StandardView
             Source.BookData.BookInfo bookInfo = null;
             object searchResult = null;
             String selectingText = null;
-            Bible.Common.Actions.DocumentType searchResultType = DocumentType.BibleVerse;
+            Bible.Common.Actions.DocumentType searchResultType = DocumentType.BookElement;
             System.Windows.Documents.TextSelection textSelection = this._rtfBookView.Selection;
 
             // Text under the caret that carries a ChapterText with a parent chapter and book is
@@ -826,7 +826,7 @@ namespace Component.BookView.StandardView
                     bookInfo = this._viewDisplayArguments.TheBookLocation.GetBookInfo();
                     language = bookInfo.Language;
                     searchResult = this._viewDisplayArguments.TheBookLocation;
-                    searchResultType = DocumentType.BoookChapter;
+                    searchResultType = DocumentType.BookReference;
                     selectingText = textSelection.Text;
                 }
             }
@@ -840,7 +840,7 @@ namespace Component.BookView.StandardView
                     textToFind = this._viewDisplayArguments.TheBookLocation.GetReadableLocation(false);
                 }
 
-                ExtendCommandEventArgs extrendCommandEventArgs = new ExtendCommandEventArgs(searchResult, textToFind, selectingText, searchResultType, language, bookInfo, CommandToExtendType.Instance);
+                ExtendCommandEventArgs extrendCommandEventArgs = new ExtendCommandEventArgs(searchResult, textToFind, selectingText, searchResultType, language, bookInfo, CommandToExtendType.ContextMenu);
 
                 // Plugins fill ExtensionCommands in response. Each inner collection is added as
                 // its own group, preceded by a separator.

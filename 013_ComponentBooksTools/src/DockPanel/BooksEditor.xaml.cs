@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using Source.BookData;
 
 namespace Component.BooksTools.DockPanel
@@ -190,7 +191,7 @@ namespace Component.BooksTools.DockPanel
 					// If item is added while the chapter was earlier deleted, it isn't deleted at all.
 					while(_removedObjects.Contains(item))
 					{
-						_removedObjects.Add(item);
+						_removedObjects.Remove(item);
 					}
 				}
 			}
@@ -210,19 +211,19 @@ namespace Component.BooksTools.DockPanel
 		{
 			Close();
 		}
-		void BookInfo_TextChanged(object sender,TextChangedEventArgs e)
+		void BookInfo_TextChanged(object sender,DataTransferEventArgs e)
 		{
 			AddChangedObject(cmbBooks.SelectedItem);
 		}
-		void cmbLanguages_SelectionChanged(object sender,SelectionChangedEventArgs e)
+		void cmbLanguages_SelectionChanged(object sender,DataTransferEventArgs e)
 		{
 			AddChangedObject(cmbBooks.SelectedItem);
 		}
-		void ChapterInfo_TextChanged(object sender,TextChangedEventArgs e)
+		void ChapterInfo_TextChanged(object sender,DataTransferEventArgs e)
 		{
 			AddChangedObject(cmbChapters.SelectedItem);
 		}
-		void ComboBox_SelectionChanged(object sender,SelectionChangedEventArgs e)
+		void ComboBox_SelectionChanged(object sender,DataTransferEventArgs e)
 		{
 			AddChangedObject(cmbChapters.SelectedItem);
 		}

@@ -61,7 +61,7 @@ namespace Component.BooksTools.DockPanel
 		{
 			_btnCancel.IsEnabled=true;
 			_btnImport.IsEnabled=true;
-			MessengerInfoMessage.SendMessage(this,e.Message,e.IsError ? MessageType.ExecutionFailed : MessageType.ExecutionSucceeded);
+			MessengerInfoMessage.SendMessage(this,e.Message,e.IsError ? MessageType.Error : MessageType.Information);
 			CommonFunctions.DoEvents();
 			if(e.IsError)
 			{

@@ -63,7 +63,7 @@ namespace Component.BooksTools.DockPanel
                     // the section are skipped.
                     int count = chaptersSections.Count;
 
-                    for (int i = 1; i < count; i++)
+                    for (int i = 1; i <= count; i++)
                     {
                         string key = i.ToString();
                         if (chaptersSections.ContainsKey(key))
@@ -187,7 +187,7 @@ namespace Component.BooksTools.DockPanel
 
                     ChapterText chapterText = new ChapterText();
                     chapterText.Text = chapterLine;
-                    chapterText.Type = BookTextType.Normal;
+                    chapterText.Type = BookTextType.Paragraph;
 
                     bookChapter.TextItems.Add(chapterText);
                 }

@@ -6,6 +6,11 @@ using Bible.Module.Common;
 
 namespace Component.BookView.Configuration
 {
+    /// <summary>
+    /// Handler signature for notifications that a display configuration has changed.
+    /// </summary>
+    internal delegate void DisplayConfigurationChangedEventHandler(object sender, DisplayConfigurationChangedEventArgs e);
+
     [Serializable]
     public class DisplayConfiguration
     {

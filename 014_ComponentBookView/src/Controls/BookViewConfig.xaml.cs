@@ -133,7 +133,7 @@ namespace Component.BookView.Controls
         /// </summary>
         private void SaveConfiguration()
         {
-            _displayConfiguration = _tempDisplayConfiguration;
+            _displayConfiguration = _tempDisplayConfiguration.DeepCopy();
             if (DisplayConfigurationChanged != null)
                 DisplayConfigurationChanged(this, new DisplayConfigurationChangedEventArgs(_displayConfiguration));
         }
@@ -199,7 +199,7 @@ namespace Component.BookView.Controls
                         paragraph.Inlines.Add(PrepareRun(textItem.Value, _tempDisplayConfiguration.ParagraphTitleLevel2Font));
                         break;
 
-                    case BookTextType.StandardText:
+                    case BookTextType.Paragraph:
                     // Any type without its own case is styled as standard text.
                     default:
                         if (selected)
@@ -236,7 +236,7 @@ namespace Component.BookView.Controls
 
             foreach (Match m in mc)
             {
-                TextRange tr = _rtfRowView.GetTextSelection(m.Index, m.Index + m.Length);
+                TextRange tr = _rtfRowView.GetTextSelection(m.Index, m.Length);
                 // Only the properties the quote font sets are applied. All other properties keep
                 // the styling of the paragraph underneath.
                 if (_tempDisplayConfiguration.QuoteFont != null)

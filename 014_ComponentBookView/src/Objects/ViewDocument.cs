@@ -164,6 +164,7 @@ namespace Component.BookView.Objects
                 container.CurrentView.BeginInit();
                 container.CurrentView.DisplayConfiguration = DisplayConfiguration;
                 container.CurrentView.EndInit();
+                container.CurrentView.OnRefreshView();
             }
         }
         #endregion

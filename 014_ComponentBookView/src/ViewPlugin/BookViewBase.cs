@@ -2,8 +2,6 @@ using System.Windows.Controls;
 using Component.BookView.Configuration;
 using Component.BookView.Objects;
 using Bible.Module.Common.Plugin.Commands;
-using Bible.Module.Common.Plugin.ModuleInjection;
-using Bible.Module.Common.Plugin.Services.Interfaces;
 
 namespace Component.BookView.ViewPlugin
 {
