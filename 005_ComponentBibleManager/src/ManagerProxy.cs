@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using Bible.Module.Common.Plugin.Commands;
 using System.Windows.Media.Imaging;
 using System.Windows;
-using Bible.Module.Common.Notification;
 using Bible.Common.Actions;
 using Bible.Module.Common.Plugin;
 using Bible.Common.Data;
@@ -18,7 +17,6 @@ using Bible.Common;
 using Bible.Module.Common;
 using Component.BibleManager.Data;
 using Component.BibleManager.Properties;
-using GongSolutions.Wpf.DragDrop;
 
 namespace Component.BibleManager
 {
@@ -178,7 +176,7 @@ namespace Component.BibleManager
         {
             if (sender != this)
             {
-                if (oa.Type == Bible.Common.Actions.DocumentType.NBibleVerse)
+                if (oa.Type == Bible.Common.Actions.DocumentType.BibleVerse)
                 {
                     VerseNumber vn = oa.Document as VerseNumber;
                     if (vn != null && BibleExplorer != null)
@@ -200,15 +198,15 @@ namespace Component.BibleManager
                 string fname = "??";
                 if (SelectedBibles.Count() > 0)
                 {
-                    MessengerInfoMessage.SendMessage(this, string.Format("{0} {1}", Resources.OpenText, e.CurrentCode.ToString(this.SelectedBibles[0].BibleBooks, false)), MessageType.SettingConfiguration_General);
+                    MessengerInfoMessage.SendMessage(this, string.Format("{0} {1}", Resources.OpenText, e.CurrentCode.ToString(this.SelectedBibles[0].BibleBooks, false)), MessageType.Information);
                     fname = string.Format("{0}, {1}", this.SelectedBibles[0].Name, e.CurrentCode.ToString(this.SelectedBibles[0].BibleBooks, false));
                 }
                 else
                 {
-                    MessengerInfoMessage.SendMessage(this, string.Format("{0} {1}", Resources.OpenText, ""), MessageType.SettingConfiguration_General);
+                    MessengerInfoMessage.SendMessage(this, string.Format("{0} {1}", Resources.OpenText, ""), MessageType.Information);
                 }
 
-                MessengerOpenDocument.Open(this, new OpenBibleDocumentEventArgs(e.CurrentCode, ModuleName, DocumentType.NBibleVerse, fname, ModuleImage, null, null, null));
+                MessengerOpenDocument.Open(this, new OpenBibleDocumentEventArgs(e.CurrentCode, ModuleName, DocumentType.BibleVerse, fname, ModuleImage, null, null, null));
             }
         }
 
@@ -310,8 +308,8 @@ namespace Component.BibleManager
                     CommandToolItem item = new CommandToolItem();
                     item.DynamicButtonDescription = new ToolButtonDefinition();
                     item.DynamicButtonDescription.Width = 50;
-                    item.DynamicButtonDescription.ImagePosition = ButtonImagePosition.AboveText;
-                    item.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ShowBoth;
+                    item.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+                    item.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
                     item.DynamicButtonDescription.IsToggleable = true;
                     item.DynamicButtonDescription.Header = Resources.TabName;
                     item.ToolTip = Resources.TabName;
@@ -347,7 +345,7 @@ namespace Component.BibleManager
 
             CommandStrip stripMain = new CommandStrip() { Name = Resources.BibleManagerToolbarHeader, LocationDesiredSequence = 1, LocationDesiredRow = 0 };
             _toolStrips.Add(stripMain);
-            stripMain.ToolGroupType = ToolGroupType.Selection;
+            stripMain.ToolGroupType = ToolGroupType.BibleBrowser;
             stripMain.ToolGroups = new Collection<ToolGroup>();
             ToolGroup consultGroup = new ToolGroup() { Name = Resources.BibleManagerVersionSelectionGroup };
             stripMain.ToolGroups.Add(consultGroup);
@@ -355,8 +353,8 @@ namespace Component.BibleManager
             CommandToolItem item = new CommandToolItem();
             item.DynamicButtonDescription = new ToolButtonDefinition();
             item.DynamicButtonDescription.Width = 50;
-            item.DynamicButtonDescription.ImagePosition = ButtonImagePosition.AboveText;
-            item.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.ShowBoth;
+            item.DynamicButtonDescription.ImagePosition = ButtonImagePosition.Top;
+            item.DynamicButtonDescription.PartVisibility = ButtonPartVisibility.IconAndText;
             item.DynamicButtonDescription.IsToggleable = false;
             item.DynamicButtonDescription.Header = Resources.SelectBibles;
             item.ToolTip = Resources.SelectBiblesButtonHeader;
@@ -402,7 +400,7 @@ namespace Component.BibleManager
                 img.Source = CommonFunctions.GetImage(Resources.Book16);
                 img.Stretch = System.Windows.Media.Stretch.None;
                 img.EndInit();
-                DockPanelShowHide(this, new PanelCreationEventArgs(BibleExplorer, makeVisible, Resources.TabName, img, AllowDockType.Any, BIBLEMANAGER_PANEL_NAME));
+                DockPanelShowHide(this, new PanelCreationEventArgs(BibleExplorer, makeVisible, Resources.TabName, img, AllowDockType.Left, BIBLEMANAGER_PANEL_NAME));
             }
         }
 
@@ -455,7 +453,7 @@ namespace Component.BibleManager
                 if (!File.Exists(filename))
                 {
                     SettingsBucket.DataBucket.Add("SelectedBibles", _selectedBibles);
-                    MessengerInfoMessage.SendMessage(this, "No configuration file found", MessageType.Error_Logic);
+                    MessengerInfoMessage.SendMessage(this, "No configuration file found", MessageType.Error);
                     BibleManagerConfiguration = new Configuration();
                     return;
                 };            

@@ -11,7 +11,7 @@ namespace Component.BibleSearch
     /// <summary>
     /// Plug-in entry point the host uses to get the module's name, images and search panel.
     /// </summary>
-    public class ModuleProxy : IPluginModule
+    public class ModuleProxy : IPluginModule, ISearchControl
     {
         private BibleSearchCtrl _searchControl;
         

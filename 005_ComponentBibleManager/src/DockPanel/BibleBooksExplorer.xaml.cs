@@ -12,7 +12,6 @@ using Bible.Common;
 using Component.BibleManager.Data;
 using Component.BibleManager.Events;
 using Component.BibleManager.Forms;
-using Component.BibleManager.Properties;
 using Source.BibleData;
 
 namespace Component.BibleManager.DockPanel
@@ -68,9 +67,9 @@ namespace Component.BibleManager.DockPanel
 
             BibleNodes = new ObservableCollection<BibleNode>();
 			_tvBibleBooks.ItemsSource = BibleNodes;
-			_bibleSection = CommonFunctions.GetImage(Resources.Folder16);
-			_bibleBook = CommonFunctions.GetImage(Resources.Book16);
-			_bibleChapter = CommonFunctions.GetImage(Resources.list_keys);
+			_bibleSection = CommonFunctions.GetImage(Properties.Resources.Folder16);
+			_bibleBook = CommonFunctions.GetImage(Properties.Resources.Book16);
+			_bibleChapter = CommonFunctions.GetImage(Properties.Resources.list_keys);
 		}
 
 		internal void SelectNode(VerseNumber verseNumber)
@@ -252,8 +251,9 @@ namespace Component.BibleManager.DockPanel
 						  		_bookShowingThread.Reset();
 						  		switch (groupName)
 						  		{
-						  			// An empty name, as passed when no configuration is set, means
-						  			// no grouping.
+						  			// An empty name, as passed when no configuration is set, or no
+						  			// name yet (a new configuration) means no grouping.
+						  			case null:
 						  			case "":
 						  			case "NOGROUPS":
 						  				ShowBibleBooksNoGrouping();

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Bible.Common.Actions;
 using Bible.Common.Data;
 using Bible.Module.Common.Controls;
-using Component.BibleSearch.Properties;
 using Source.BibleData;
 
 namespace Component.BibleSearch.Controls
@@ -27,13 +27,14 @@ namespace Component.BibleSearch.Controls
         public BibleSearchCtrl()
         {
             InitializeComponent();
-            TabText = Resources.BibleSearchControlTabName;
+            TabText = Properties.Resources.BibleSearchControlTabName;
             Position = 0;
             // UpdateBibles defers its work to the dispatcher, so the translation and book lists
             // are still empty when the constructor returns.
             UpdateBibles();
             _historySearchPhrases = new ObservableCollection<string>();
             _cbSearchParam.ItemsSource = _historySearchPhrases;
+            SettingsBucket.DataBucket.SettingsBucketChanged += new SettingsBucketChangedHandler(SettingsBucketBucket_SettingsBucketChanged);
         }
 
         /// <summary>
@@ -42,10 +43,10 @@ namespace Component.BibleSearch.Controls
         /// </summary>
         private void SettingsBucketBucket_SettingsBucketChanged(object sender, SettingsBucketChangedEvantArgs e)
         {
-            if (e.ActionType == SettingsBucketActionType.Add ||
-                e.ActionType == SettingsBucketActionType.Delete ||
-                e.ActionType == SettingsBucketActionType.Update ||
-                e.ActionType == SettingsBucketActionType.Refresh)
+            if (e.ActionType == SettingsBucketActionType.add ||
+                e.ActionType == SettingsBucketActionType.remove ||
+                e.ActionType == SettingsBucketActionType.change ||
+                e.ActionType == SettingsBucketActionType.clearAll)
             {
                 switch (e.Key)
                 {
@@ -87,17 +88,17 @@ namespace Component.BibleSearch.Controls
                                      };
 
                     // Index 0 (the first book) leaves From unset, which means no lower bound;
-                    // otherwise From is the first verse of the chosen book, e.g. index 4 gives
-                    // book 5, chapter 1, verse 1.
+                    // otherwise From is the first verse of the chosen book (its own book number,
+                    // since a translation's list need not start at book 1).
                     if (_cbSearchFrom.SelectedIndex > 0)
                     {
-                        parameters.From = new VerseNumber(_cbSearchFrom.SelectedIndex+1, 1, 1);
+                        parameters.From = new VerseNumber(((BibleBook)_cbSearchFrom.SelectedItem).Code.Book, 1, 1);
                     }
 
                     // Choosing the last book leaves To unset, meaning no upper bound.
                     if (_cbSearchTo.SelectedIndex < _cbSearchTo.Items.Count-1)
                     {
-                        parameters.To = new VerseNumber(_cbSearchTo.SelectedIndex+1, 1, 1);
+                        parameters.To = new VerseNumber(((BibleBook)_cbSearchTo.SelectedItem).Code.Book, 1, 1);
                     }
                 }
                 
@@ -140,7 +141,7 @@ namespace Component.BibleSearch.Controls
                     ResultLocation = verseText.Location, 
                     LocationDescription = verseText.Location.ToString(true),
                     ShortTextInfo =verseText.Text,
-                    GroupName =parameters.TheBible.BibleBooks[verseText.Location.Book.Value-1].FullName
+                    GroupName =parameters.TheBible.BibleBooks.First(b => b.Code.Book == verseText.Location.Book).FullName
                 }); }
 
                 result.RegExSelectFoundWords =  PrepareSelectRegEx(parameters.FindWhat);
@@ -186,11 +187,11 @@ namespace Component.BibleSearch.Controls
             {
                 // The count comes from the result object, so a failed search whose result is
                 // non-null still reports its count, normally zero.
-                message = string.Format(Resources.FoundResultsInfoText, ((SearchResult)e.Result).SearchResults.Count.ToString(),_cbSearchParam.Text);
+                message = string.Format(Properties.Resources.FoundResultsInfoText, ((SearchResult)e.Result).SearchResults.Count.ToString(),_cbSearchParam.Text);
             }
             else
             {
-                message = Resources.NoSearchResultsInfoText;
+                message = Properties.Resources.NoSearchResultsInfoText;
             }
             
             DisplayMessage(message);
