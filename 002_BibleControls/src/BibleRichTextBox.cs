@@ -66,7 +66,9 @@ namespace Bible.Controls
 
         public void SetRtf(string rtfString)
         {
-            using (MemoryStream ms = new MemoryStream(Encoding.UTF8.GetBytes(rtfString)))
+            // Encoding.Default, the system ANSI code page, is used here, while GetRtf decodes with
+            // UTF-8, so text outside ASCII may not round-trip unchanged.
+            using (MemoryStream ms = new MemoryStream(Encoding.Default.GetBytes(rtfString)))
             {
                 // Selection.Load replaces the selection, so clearing the blocks first makes the
                 // loaded RTF replace all existing content.

@@ -6,7 +6,8 @@ namespace Bible.Controls
     /// <summary>
     /// Maps an offset in the plain text of a FlowDocument (the text of a TextRange over the whole
     /// document, as BibleRichTextBox.GetText returns it) to a TextPointer in the document. The
-    /// document must not change while the translator is used.
+    /// document's text must not change while the translator is used; elements may be added
+    /// around it (ApplyBibleReferenceLinks wraps matches in Hyperlinks between calls).
     /// </summary>
     public class TextPointerTranslator
     {
@@ -14,7 +15,7 @@ namespace Bible.Controls
 
         /// <summary>
         /// Start pointer, plain-text offset and length of every text run, in document order; built
-        /// on first use.
+        /// anew on each call, since an added element splits a run and shifts the positions after it.
         /// </summary>
         private List<TextPointer> _runStarts;
         private List<int> _runOffsets;
@@ -33,8 +34,7 @@ namespace Bible.Controls
         /// </summary>
         public TextPointer GetTextPointer(int plainTextOffset, bool preferNextRun)
         {
-            if (_runStarts == null)
-                BuildRunMap();
+            BuildRunMap();
 
             TextPointer found = null;
             for (int i = 0; i < _runStarts.Count; i++)

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Bible.Common;
 using Source.BibleBookNamesData;
-using Source.BibleData.Properties;
 using Source.BibleData.Resource;
 
 namespace Source.BibleData
@@ -121,9 +120,6 @@ namespace Source.BibleData
 
         public static Collection<VerseText> Search(BibleSearchParameters searchParameters)
         {
-            if (searchParameters == null || searchParameters.TheBible == null)
-                throw new ArgumentException(Resources.NoBibleDefinedToSearchError);
-
             return BibleManager.Search(searchParameters);
         }
 

@@ -11,11 +11,6 @@ namespace Source.BookData
     {
         public Collection<string> SomethingToSelect { get; private set; }
 
-        public OpenBookDocumentEventArgs()
-        {
-            this.SomethingToSelect = new Collection<string>();
-        }
-
         public OpenBookDocumentEventArgs(object document, string callerName,
             DocumentType documentType, string name, BitmapImage itemImage,
             object tag, Collection<string> somethingToSelect, string regExToSelect = null)

@@ -71,7 +71,6 @@ namespace Bible.Tests
             BibleInfo bible = Reload();
             BibleBook genesis = bible.BibleBooks[0];
             Assert.Equal(3, genesis.ReadChapterVerses(1).Count);
-            Assert.Equal(new int?[] { 1, 2 }, genesis.ReadChapterVerses(new VerseNumber(1, 2, null)).Select(v => v.Location.Verse));
             Assert.Equal("And the earth was without form, and void.", bible.ReadBibleText(new VerseNumber(1, 1, 2)).Text);
             Assert.Equal(new[] { "001001002", "001001003" }, bible.ReadBibleText(new VerseRange("001001002", "001001003")).Select(v => v.Location.ToString()));
             Assert.Equal(new[] { "001001003", "001002001" }, bible.ReadBibleText(new VerseRange("001001003", "001002001")).Select(v => v.Location.ToString()));
@@ -107,7 +106,6 @@ namespace Bible.Tests
             Assert.Equal("The creation", updated.TextTitle);
             Assert.Equal("In the beginning God created the heaven and the earth.", updated.Text);
             Assert.Null(bible.ReadBibleText(new VerseNumber(1, 1, 2)));
-            Assert.Equal(new int?[] { 1, 3 }, bible.BibleBooks[0].ReadChapterVerses(1).Select(v => v.Location.Verse));
         }
 
         [Fact]

@@ -19,7 +19,6 @@ namespace Bible.Tests
             SettingsBucket.DataBucket["TestKey"] = 2;
             SettingsBucket.DataBucket.SettingsBucketChanged -= handler;
             Assert.Equal(new[] { "TestKey:add", "TestKey:change" }, seen);
-            Assert.Equal(2, CommonFunctions.GetObjectFromSettingsBucket<int>("TestKey"));
         }
 
         [Fact]

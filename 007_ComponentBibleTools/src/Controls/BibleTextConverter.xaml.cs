@@ -163,8 +163,9 @@ namespace Component.BibleTools.Controls
                 // character into line breaks and "§" into the "=" used below.
                 textToEncode = DeCodeString(textToEncode);
 
-                // Leading and trailing whitespace is dropped before the text is split into lines.
-                textToEncode = textToEncode.Trim();
+                // String.Trim returns a new string; the result is discarded, so leading and
+                // trailing whitespace stays in the text.
+                textToEncode.Trim();
                 textToEncode = textToEncode.Replace("\r", "");
 
 

@@ -98,8 +98,6 @@ namespace Component.DictionaryTools.DockPanel
 
         private void cmbDictionaries_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Ignores the change made below when a switch is cancelled.
-            if (_isChangingDictionary) return;
             // Any switch away from a selected dictionary prompts, even without pending changes.
             if (e.RemovedItems != null && e.RemovedItems.Count > 0)
             {
@@ -123,11 +121,8 @@ namespace Component.DictionaryTools.DockPanel
                         break;
                     case MessageBoxResult.Cancel:
                     default:
-                        // The switch is undone, so the pending edits stay with the dictionary
-                        // they were made in.
-                        _isChangingDictionary = true;
-                        cmbDictionaries.SelectedItem = e.RemovedItems[0];
-                        _isChangingDictionary = false;
+                        // Setting Handled does not revert the combo box, so the new dictionary
+                        // stays selected while the edits remain pending.
                         e.Handled = true;
                         return;
                 }

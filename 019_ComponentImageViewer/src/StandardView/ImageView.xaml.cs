@@ -18,7 +18,6 @@ namespace Component.ImageViewer.StandardView
         private const string STANDARD_VIEW_BUTTON_NAME = "btnImageStandardView";
 
         private CommandToolItem _viewPanelShowHide;
-        private ViewDisplayArguments _viewDisplayArguments;
 
         /// <summary>
         /// Gets ModuleName.
@@ -139,26 +138,16 @@ namespace Component.ImageViewer.StandardView
         }
 
         /// <summary>
-        /// Refreshes View
-        /// </summary>
-        public override void OnRefreshView()
-        {
-            this.ShowImage(this._viewDisplayArguments);
-        }
-
-        /// <summary>
         /// Shows the image; its location is relative to the application root folder.
         /// </summary>
         /// <param name="viewDisplayArgs">Display arguments</param>
         public override void ShowImage(ViewDisplayArguments viewDisplayArgs)
         {
             // A null request (a view switched before any image was opened) leaves the view empty.
-            if (viewDisplayArgs == null || viewDisplayArgs.ImageLocation == null)
+            if (viewDisplayArgs == null)
             {
                 return;
             }
-
-            this._viewDisplayArguments = viewDisplayArgs;
 
             // Loaded at once, so the file is not kept open while it is shown.
             BitmapImage picture = new BitmapImage();

@@ -3,7 +3,6 @@ using System.IO;
 using System.Windows.Media;
 
 using Bible.Common;
-using Bible.Common.Actions;
 
 namespace Component.Multimedia.Objects
 {
@@ -54,7 +53,6 @@ namespace Component.Multimedia.Objects
             _player = new MediaPlayer();
             _player.MediaOpened += Player_MediaOpened;
             _player.MediaEnded += Player_MediaEnded;
-            _player.MediaFailed += Player_MediaFailed;
         }
 
         /// <summary>
@@ -167,12 +165,6 @@ namespace Component.Multimedia.Objects
             {
                 Stop();
             }
-        }
-
-        private void Player_MediaFailed(object sender, ExceptionEventArgs e)
-        {
-            _playRequested = false;
-            MessengerInfoMessage.SendExceptionMessage(this, e.ErrorException);
         }
     }
 }
