@@ -36,8 +36,6 @@ namespace Component.BibleView {
 
         private ViewDocument m_viewDocument;
 
-        private Collection<ViewDocument> m_viewDocuments = new Collection<ViewDocument>();
-
         private Collection<CommandStrip> m_toolStrips;
 
         private Collection<IConfigurationPage> m_configurationPages;
@@ -175,7 +173,6 @@ namespace Component.BibleView {
 
             m_viewDocument = new ViewDocument();
             m_viewDocument.DisplayConfiguration = this.BibleViewConfiguration.BibleViewDefenition;
-            m_viewDocuments.Add(m_viewDocument);
 
             // Both subscriptions are static events, so this instance stays referenced and receives
             // them for as long as the application runs.
@@ -200,10 +197,8 @@ namespace Component.BibleView {
 
         public override void WindowClosing(Control window) {
             // The window is cast without a check, so only ViewContainer panels may be passed here.
-            // It leaves its own document, which is dropped once empty unless it is the current one.
-            ViewDocument closingDocument = ((ViewContainer)window).ParentViewDocument;
-            closingDocument.RemoveViewContainer((ViewContainer)window);
-            if (closingDocument.ViewContainers.Count == 0 && closingDocument != m_viewDocument) m_viewDocuments.Remove(closingDocument);
+            // It leaves its own document, which need not be the current one.
+            ((ViewContainer)window).ParentViewDocument.RemoveViewContainer((ViewContainer)window);
 
             // Unchecks only the style button of the closing view's type, and only when that button
             // has live controls.
@@ -453,11 +448,10 @@ namespace Component.BibleView {
         }
 
         private void configurationControl_DisplayConfigurationChanged(object sender, DisplayConfigurationChangedEventArgs e) {
-            // The new display settings are kept in the saved configuration and pushed to every
-            // open document, which redraws its views with them.
+            // The new display settings are kept in the saved configuration and pushed to the
+            // current document only; other documents keep theirs.
             BibleViewConfiguration.BibleViewDefenition = e.Configuraiton;
-            foreach (ViewDocument viewDocument in m_viewDocuments)
-                viewDocument.DisplayConfiguration = BibleViewConfiguration.BibleViewDefenition;
+            m_viewDocument.DisplayConfiguration = BibleViewConfiguration.BibleViewDefenition;
         }
 
         private void ViewTypechanged_Click(object sender, EventArgs e) {
@@ -525,7 +519,6 @@ namespace Component.BibleView {
                 //allow the furrent document to fall through to close to allow for a new one to be created.
                 m_viewDocument = new ViewDocument();
                 m_viewDocument.DisplayConfiguration = this.BibleViewConfiguration.BibleViewDefenition;
-                m_viewDocuments.Add(m_viewDocument);
 
                 // A container is created here and may be created again in CreateOrShowHideView if
                 // GetCurrent still returns null.

@@ -191,20 +191,14 @@ namespace AvalonDock
         }
 
         /// <summary>
-        /// Puts the tab into the side area or the document pane and selects it; on the first
-        /// showing in a manager, a layout restored for this Name takes the place of the request.
+        /// Puts the tab into the side area or the document pane and selects it.
         /// </summary>
         private void ShowIn(DockingManager manager, bool asDocument, AnchorStyle anchor)
         {
             _manager = manager;
             _asDocument = asDocument;
             _anchor = anchor;
-            XElement restored = manager.Register(this);
-            if (restored != null)
-            {
-                ApplyLayout(restored);
-                return;
-            }
+            manager.Register(this);
 
             TabControl target = asDocument ? manager.DocumentPane : manager.GetSidePane(anchor);
             if (_host != target)

@@ -18,7 +18,6 @@ namespace AvalonDock
         private readonly TabControl[] _sides = new TabControl[4];
         private readonly GridSplitter[] _splitters = new GridSplitter[4];
         private readonly List<DockableContent> _contents = new List<DockableContent>();
-        private readonly Dictionary<string, XElement> _restoredLayout = new Dictionary<string, XElement>();
         private readonly bool _ready;
         private DocumentPane _documentPane;
         private DockableContent _activeContent;
@@ -84,8 +83,7 @@ namespace AvalonDock
         }
 
         /// <summary>
-        /// Reads a file of SaveLayout and puts each content back by its Name: a content already
-        /// here at once, any other when it is first shown.
+        /// Reads a file of SaveLayout and puts each content that is here back by its Name.
         /// </summary>
         public void RestoreLayout(string fileName)
         {
@@ -97,10 +95,6 @@ namespace AvalonDock
                 if (content != null)
                 {
                     content.ApplyLayout(entry);
-                }
-                else if (name != null)
-                {
-                    _restoredLayout[name] = entry;
                 }
             }
         }
@@ -131,20 +125,11 @@ namespace AvalonDock
         }
 
         /// <summary>
-        /// Adds a content on its first showing; returns the restored layout entry waiting for
-        /// its Name, if any.
+        /// Adds a content on its first showing.
         /// </summary>
-        internal XElement Register(DockableContent content)
+        internal void Register(DockableContent content)
         {
-            if (_contents.Contains(content)) return null;
-            _contents.Add(content);
-            XElement entry;
-            if (content.Name != null && _restoredLayout.TryGetValue(content.Name, out entry))
-            {
-                _restoredLayout.Remove(content.Name);
-                return entry;
-            }
-            return null;
+            if (!_contents.Contains(content)) _contents.Add(content);
         }
 
         /// <summary>

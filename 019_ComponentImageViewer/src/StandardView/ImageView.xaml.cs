@@ -1,15 +1,15 @@
+using System;
+using System.IO;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Bible.Common;
+using Bible.Module.Common.Plugin;
+using Bible.Module.Common.Plugin.Commands;
+using Component.ImageViewer.Objects;
+using Component.ImageViewer.ViewPlugin;
+
 namespace Component.ImageViewer.StandardView
 {
-    using System;
-    using System.IO;
-    using System.Windows.Controls;
-    using System.Windows.Media.Imaging;
-    using Bible.Common;
-    using Bible.Module.Common.Plugin;
-    using Bible.Module.Common.Plugin.Commands;
-    using Component.ImageViewer.Objects;
-    using Component.ImageViewer.ViewPlugin;
-
     /// <summary>
     /// Interaction logic for ImageView.xaml: shows the picture fitted in the pane.
     /// </summary>

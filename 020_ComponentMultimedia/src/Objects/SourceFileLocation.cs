@@ -1,7 +1,7 @@
+using System.Collections.ObjectModel;
+
 namespace Component.Multimedia.Objects
 {
-    using System.Collections.ObjectModel;
-
     /// <summary>
     /// One per scanned folder. LoadedFromConfiguration decides whether saving rewrites the catalogue
     /// at Location.

@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Controls;
 
 namespace BibleWPF.Controls
@@ -11,7 +10,8 @@ namespace BibleWPF.Controls
         public About()
         {
             InitializeComponent();
-            _txtVersion.Text = String.Format("Version {0}", GetType().Assembly.GetName().Version);
+            _txtTitle.Text = Properties.Resources.AboutProgramName;
+            _txtVersion.Text = GetType().Assembly.GetName().Version.ToString();
         }
 
         /// <summary>
@@ -19,7 +19,7 @@ namespace BibleWPF.Controls
         /// </summary>
         public string ConfigurationTitle
         {
-            get { return "About"; }
+            get { return Properties.Resources.AboutConfigurationTitle; }
         }
     }
 }

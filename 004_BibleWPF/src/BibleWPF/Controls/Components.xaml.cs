@@ -41,7 +41,7 @@ namespace BibleWPF.Controls
         /// </summary>
         public string ConfigurationTitle
         {
-            get { return "Components"; }
+            get { return Properties.Resources.ComponentsConfigurationTitle; }
         }
     }
 }

@@ -29,6 +29,8 @@ namespace BibleWPF.Controls
         public SearchReassultGraph()
         {
             InitializeComponent();
+            Title = Properties.Resources.SearchResultGraphTitle;
+            _btnClose.Content = Properties.Resources.CloseButtonText;
         }
 
         /// <summary>

@@ -34,11 +34,47 @@ namespace BibleWPF.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to About.
+        /// </summary>
+        internal static string AboutConfigurationTitle {
+            get {
+                return ResourceManager.GetString("AboutConfigurationTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Bible.
+        /// </summary>
+        internal static string AboutProgramName {
+            get {
+                return ResourceManager.GetString("AboutProgramName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to The component {0} could not be initialised: {1}.
         /// </summary>
         internal static string AddInInitializationFailureError {
             get {
                 return ResourceManager.GetString("AddInInitializationFailureError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Close.
+        /// </summary>
+        internal static string CloseButtonText {
+            get {
+                return ResourceManager.GetString("CloseButtonText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Components.
+        /// </summary>
+        internal static string ComponentsConfigurationTitle {
+            get {
+                return ResourceManager.GetString("ComponentsConfigurationTitle", resourceCulture);
             }
         }
         
@@ -84,6 +120,15 @@ namespace BibleWPF.Properties {
         internal static string SearchDialogTitle {
             get {
                 return ResourceManager.GetString("SearchDialogTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Search results.
+        /// </summary>
+        internal static string SearchResultGraphTitle {
+            get {
+                return ResourceManager.GetString("SearchResultGraphTitle", resourceCulture);
             }
         }
     }

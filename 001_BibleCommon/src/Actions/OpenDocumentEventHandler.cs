@@ -1,0 +1,4 @@
+namespace Bible.Common.Actions
+{
+    public delegate void OpenDocumentEventHandler(object sender, OpenDocumentEventArgs e);
+}
