@@ -268,6 +268,19 @@ namespace Component.BookView
             buttonItem.DynamicButtonDescription.Click += new System.Windows.RoutedEventHandler(this.DocumentNewView_Click);
             newViewStripGroup.ToolItems.Add(buttonItem);
 
+            // The books to read: a menu whose items are the books, each holding its chapters.
+            MenuItem booksMenu = new MenuItem();
+            booksMenu.Header = Resources.ButtonHeaderOpenBook;
+            // A first item lets the menu open; the books are listed when it opens.
+            booksMenu.Items.Add(string.Empty);
+            booksMenu.SubmenuOpened += new System.Windows.RoutedEventHandler(this.BooksMenu_SubmenuOpened);
+            Menu booksMenuBar = new Menu();
+            booksMenuBar.Items.Add(booksMenu);
+            CommandToolItem booksItem = new CommandToolItem();
+            booksItem.DynamicButtonDescription = new ToolButtonDefinition();
+            booksItem.DynamicButtonDescription.ReadyCreatedControl = booksMenuBar;
+            newViewStripGroup.ToolItems.Add(booksItem);
+
             ToolGroup viewManageGroup = new ToolGroup();
             viewManageGroup.Name = Resources.ViewManagementToolGroup;
             strip.ToolGroups.Add(viewManageGroup);
@@ -349,6 +362,33 @@ namespace Component.BookView
                     Bible.Common.Actions.MessengerInfoMessage.SendExceptionMessage(this, ex);
                 }
             }
+        }
+        /// <summary>
+        /// Lists the available books with their chapters each time the books menu opens, so that a
+        /// book imported meanwhile is there.
+        /// </summary>
+        private void BooksMenu_SubmenuOpened(object sender, System.Windows.RoutedEventArgs e) {
+            MenuItem booksMenu = (MenuItem)sender;
+            // A book's own submenu opening bubbles up to here as well.
+            if (e.OriginalSource != booksMenu) return;
+            booksMenu.Items.Clear();
+            foreach (BookInfo book in BookInfo.FindAvailableBooks()) {
+                MenuItem bookItem = new MenuItem();
+                bookItem.Header = book.Title;
+                for (int chapterIndex = 0; chapterIndex < book.Chapters.Count; chapterIndex++) {
+                    MenuItem chapterItem = new MenuItem();
+                    chapterItem.Header = book.Chapters[chapterIndex].Title;
+                    chapterItem.Tag = new BookLocation(book.ShortName, chapterIndex);
+                    chapterItem.Click += new System.Windows.RoutedEventHandler(this.BookChapter_Click);
+                    bookItem.Items.Add(chapterItem);
+                }
+                booksMenu.Items.Add(bookItem);
+            }
+        }
+
+        private void BookChapter_Click(object sender, System.Windows.RoutedEventArgs e) {
+            BookLocation location = (BookLocation)((MenuItem)sender).Tag;
+            MessengerOpenDocument.Open(this, new OpenBookDocumentEventArgs(location, ModuleName, DocumentType.BookReference, location.GetReadableLocation(), ModuleImage, null, null));
         }
         #endregion
         #region Cmmands not related to UI

@@ -191,6 +191,14 @@ namespace Component.BookView.Properties
             }
         }
 
+        public static string ButtonHeaderOpenBook
+        {
+            get
+            {
+                return ResourceManager.GetString("ButtonHeaderOpenBook", resourceCulture);
+            }
+        }
+
         public static string FailedToReadConfigMessageText
         {
             get
