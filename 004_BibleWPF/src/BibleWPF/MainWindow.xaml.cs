@@ -1151,10 +1151,9 @@ namespace BibleWPF
 
         private void FontFamily_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!_isUpdatingFontValues)
+            // Typed text that matches no item changes the selection with nothing added.
+            if (!_isUpdatingFontValues && e.AddedItems.Count > 0)
             {
-                // Only the first added item is read; this assumes AddedItems holds at least one
-                // entry whenever the selection changes.
                 FontFamilyListItem sel = (FontFamilyListItem)e.AddedItems[0];
                 ApplyPropertyValueToSelectedText(TextElement.FontFamilyProperty, sel.FontFamily);
             }
@@ -1162,7 +1161,7 @@ namespace BibleWPF
 
         private void FontSize_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!_isUpdatingFontValues)
+            if (!_isUpdatingFontValues && e.AddedItems.Count > 0)
             {
                 ApplyPropertyValueToSelectedText(TextElement.FontSizeProperty, e.AddedItems[0]);
             }

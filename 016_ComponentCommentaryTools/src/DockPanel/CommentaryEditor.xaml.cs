@@ -73,7 +73,7 @@ namespace Component.CommentaryTools.DockPanel
                         if (this.cmbCommentaries.SelectedItem != null)
                         {
                             var currentCommentary = this.cmbCommentaries.SelectedItem as CommentaryInfo;
-                            this.SaveCurrentChanges(currentCommentary);
+                            e.Cancel = !this.SaveCurrentChanges(currentCommentary);
                         }
                         break;
                     case MessageBoxResult.No:
@@ -136,7 +136,14 @@ namespace Component.CommentaryTools.DockPanel
                         // Pending changes belong to the commentary being left, not the new one, so
                         // they are saved into that one.
                         var oldCommentary = e.RemovedItems[0] as CommentaryInfo;
-                        this.SaveCurrentChanges(oldCommentary);
+                        if (!this.SaveCurrentChanges(oldCommentary))
+                        {
+                            // The edits that could not be saved stay with their own commentary.
+                            _isChangingCommentary = true;
+                            this.cmbCommentaries.SelectedItem = oldCommentary;
+                            _isChangingCommentary = false;
+                            return;
+                        }
                         break;
                     case MessageBoxResult.No:
                         _modifiedComments.Clear();
@@ -157,7 +164,11 @@ namespace Component.CommentaryTools.DockPanel
             
         }
 
-        private void SaveCurrentChanges(CommentaryInfo currentCommentary)
+        /// <summary>
+        /// Returns false when the data layer refuses a comment, such as one without text; the user
+        /// is told why and the edits stay pending.
+        /// </summary>
+        private bool SaveCurrentChanges(CommentaryInfo currentCommentary)
         {
             if (currentCommentary != null)
             {
@@ -189,12 +200,21 @@ namespace Component.CommentaryTools.DockPanel
                         // update comments which have been modified 
                         foreach (Comment singleComment in _modifiedComments)
                         {
-                            currentCommentary.UpdateComment(singleComment);
+                            try
+                            {
+                                currentCommentary.UpdateComment(singleComment);
+                            }
+                            catch (ArgumentException ex)
+                            {
+                                MessageBox.Show(this, ex.Message, Properties.Resources.SaveChangesText, MessageBoxButton.OK, MessageBoxImage.Warning);
+                                return false;
+                            }
                         }
                         _modifiedComments.Clear();
                     }
                 }
             }
+            return true;
         }
 
         private void _btnOK_Click(object sender, RoutedEventArgs e)
@@ -204,7 +224,7 @@ namespace Component.CommentaryTools.DockPanel
             if (this.cmbCommentaries.SelectedItem != null)
             {
                 var currentCommentary = this.cmbCommentaries.SelectedItem as CommentaryInfo;
-                this.SaveCurrentChanges(currentCommentary);
+                if (!this.SaveCurrentChanges(currentCommentary)) return;
             }
             this.Close();
         }

@@ -68,7 +68,7 @@ namespace Component.DictionaryTools.DockPanel
                         if (cmbDictionaries.SelectedItem != null)
                         {
                             Source.DictionaryData.DictionaryInfo currentDictionary = cmbDictionaries.SelectedItem as Source.DictionaryData.DictionaryInfo;
-                            this.SaveCurrentChanges(currentDictionary);
+                            e.Cancel = !this.SaveCurrentChanges(currentDictionary);
                         }
                         break;
                     case MessageBoxResult.No:
@@ -98,6 +98,8 @@ namespace Component.DictionaryTools.DockPanel
 
         private void cmbDictionaries_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // Set while a cancelled switch puts the previous dictionary back.
+            if (_isChangingDictionary) return;
             // Any switch away from a selected dictionary prompts, even without pending changes.
             if (e.RemovedItems != null && e.RemovedItems.Count > 0)
             {
@@ -113,16 +115,20 @@ namespace Component.DictionaryTools.DockPanel
                     case MessageBoxResult.Yes:
                         this.SaveCurrentEntryBeforeExit();
                         // Saves into the dictionary being left (RemovedItems[0]), not the newly
-                        // selected one.
-                        this.SaveCurrentChanges(e.RemovedItems[0] as Source.DictionaryData.DictionaryInfo);
-                        break;
+                        // selected one; edits that cannot be saved stay with it.
+                        if (this.SaveCurrentChanges(e.RemovedItems[0] as Source.DictionaryData.DictionaryInfo))
+                            break;
+                        goto case MessageBoxResult.Cancel;
                     case MessageBoxResult.No:
                         _changedEntries.Clear();
                         break;
                     case MessageBoxResult.Cancel:
                     default:
-                        // Setting Handled does not revert the combo box, so the new dictionary
-                        // stays selected while the edits remain pending.
+                        // The previous dictionary is selected again, with its entries and pending
+                        // edits.
+                        _isChangingDictionary = true;
+                        cmbDictionaries.SelectedItem = e.RemovedItems[0];
+                        _isChangingDictionary = false;
                         e.Handled = true;
                         return;
                 }
@@ -142,7 +148,11 @@ namespace Component.DictionaryTools.DockPanel
             _isChangingDictionary = false;
         }
 
-        private void SaveCurrentChanges(Source.DictionaryData.DictionaryInfo currentDictionary)
+        /// <summary>
+        /// Returns false when the data layer refuses an entry, such as one without explanation;
+        /// the user is told why and the edits stay pending.
+        /// </summary>
+        private bool SaveCurrentChanges(Source.DictionaryData.DictionaryInfo currentDictionary)
         {
             if (currentDictionary != null)
             {
@@ -152,12 +162,21 @@ namespace Component.DictionaryTools.DockPanel
                 {
                     foreach (ChangedEntry entry in _changedEntries)
                     {
-                        currentDictionary.UpdateDictionaryEntry(entry.Entry, entry.EntryExplanation);
+                        try
+                        {
+                            currentDictionary.UpdateDictionaryEntry(entry.Entry, entry.EntryExplanation);
+                        }
+                        catch (ArgumentException ex)
+                        {
+                            MessageBox.Show(this, ex.Message, Properties.Resources.SaveChangesText, MessageBoxButton.OK, MessageBoxImage.Warning);
+                            return false;
+                        }
                     }
 
                     _changedEntries.Clear();
                 }
             }
+            return true;
         }
 
         private void cmbEntries_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -196,7 +215,7 @@ namespace Component.DictionaryTools.DockPanel
             if (cmbDictionaries.SelectedItem != null)
             {
                 Source.DictionaryData.DictionaryInfo currentDictionary = cmbDictionaries.SelectedItem as Source.DictionaryData.DictionaryInfo;
-                this.SaveCurrentChanges(currentDictionary);
+                if (!this.SaveCurrentChanges(currentDictionary)) return;
             }
 
             this.Close();
