@@ -98,9 +98,11 @@ namespace Component.TextEditor
         }
         public override void WindowClosing(Control window)
         {
+            BibleRichTextBox current = _currentEditor;
             _currentEditor = window as BibleRichTextBox;
             SaveDocumentChanges();
-            _currentEditor = null;
+            // Another editor that was current stays so.
+            _currentEditor = (current == window) ? null : current;
         }
         #endregion
 

@@ -181,15 +181,16 @@ namespace Component.TextReader
         {
             _synthesizer.SpeakAsyncCancelAll();
 
-            switch (language.ToUpper())
+            // The voice of the document's language, as matched when "Read" was offered.
+            foreach (var _sv in _systemSpeachVoices)
             {
-                case "PL":
+                if (_sv.Enabled && _sv.VoiceInfo.Culture.Name.StartsWith(language, StringComparison.OrdinalIgnoreCase))
+                {
+                    _synthesizer.SelectVoice(_sv.VoiceInfo.Name);
                     break;
-
-                case "EN":
-                    break;
+                }
             }
-            
+
             _synthesizer.SpeakAsync(textToAdd);
         }
 

@@ -189,7 +189,8 @@ namespace Source.BibleData
         /// Recognises a typed reference: a book name known to BookNameVersions, a chapter, and
         /// optionally ":" with verses separated by ",", each a verse or a "from-to" range whose end
         /// may name another chapter. "Gen 1:1,3" gives 001001001-001001001;001001003-001001003 and
-        /// "John 3" the whole chapter. Returns null when the text is no such reference.
+        /// "John 3" the whole chapter. Words before the book name, as in "e John 3:16" out of a
+        /// sentence, are skipped. Returns null when the text is no such reference.
         /// </summary>
         public static VerseRangeCollection ParseTypedVerseText(string verseText)
         {
@@ -197,11 +198,15 @@ namespace Source.BibleData
                 return null;
 
             // The typed text may end with the punctuation that follows it in a sentence.
-            Match match = _typedVerseRegex.Match(verseText.Trim().TrimEnd(' ', '\t', '.', ',', ';', ':', '-'));
+            string text = verseText.Trim().TrimEnd(' ', '\t', '.', ',', ';', ':', '-');
+            Match match = _typedVerseRegex.Match(text);
             if (!match.Success)
                 return null;
 
             int? book = FindBookNumber(match.Groups["book"].Value);
+            int wordEnd = text.IndexOfAny(new char[] { ' ', '\t' });
+            if (book == null && wordEnd > 0)
+                return ParseTypedVerseText(text.Substring(wordEnd));
             int chapter;
             if (book == null || !int.TryParse(match.Groups["chapter"].Value, out chapter) || chapter < 1)
                 return null;

@@ -131,6 +131,9 @@ namespace Bible.Tests
             Assert.Equal("062001001-062001003", BibleInfo.ParseTypedVerseText("1 John 1:1-3").ToString());
             Assert.Equal("001001001-001001001;001001003-001001005", BibleInfo.ParseTypedVerseText("Gen. 1:1,3-5.").ToString());
             Assert.Null(BibleInfo.ParseTypedVerseText("in 1 "));
+            // Inside a sentence the candidate begins with the end of the word before the book.
+            Assert.Equal("043003016-043003016", BibleInfo.ParseTypedVerseText("e John 3:16").ToString());
+            Assert.Equal("062001001-062001001", BibleInfo.ParseTypedVerseText("e 1 John 1:1").ToString());
         }
 
         [Fact]

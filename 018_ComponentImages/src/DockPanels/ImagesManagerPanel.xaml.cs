@@ -290,7 +290,8 @@ namespace Component.Images.DockPanels
         DispatcherPriority.Background,
         new System.Action(() =>
           {
-            this.ReadFiles();
+            // The panel is loaded again each time it is shown; its folders are scanned once.
+            if (!_isLoaded) this.ReadFiles();
           }));
     }
 

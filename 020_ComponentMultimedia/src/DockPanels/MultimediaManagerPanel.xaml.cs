@@ -246,7 +246,8 @@ namespace Component.Multimedia.DockPanels
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
                 new Action(delegate()
                 {
-                    ReadFiles();
+                    // Loaded again each time the panel is shown; the folders are scanned once.
+                    if (!_isLoaded) ReadFiles();
                 }));
         }
 

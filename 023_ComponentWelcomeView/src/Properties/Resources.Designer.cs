@@ -52,6 +52,14 @@ namespace Component.WelcomeView.Properties {
             }
         }
         /// <summary>
+        ///   Looks up a localized string similar to Next.
+        /// </summary>
+        public static string ButtonNextContent {
+            get {
+                return ResourceManager.GetString("ButtonNextContent", resourceCulture);
+            }
+        }
+        /// <summary>
         ///   Looks up a localized string similar to Welcome to Bible Explorer.
         /// </summary>
         public static string ButtonToolTip {
