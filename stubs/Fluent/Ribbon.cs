@@ -1,6 +1,7 @@
 // Stand-in for Fluent.Ribbon of the Fluent Ribbon library: a File button and the tool bar
 // items above a WPF TabControl of the ribbon tabs; the File button shows the Menu (the
-// backstage) in place of the tabs.
+// backstage) in place of the tabs, down to the bottom of the window.
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -27,6 +28,7 @@ namespace Fluent
         };
         private readonly ContentControl _menu = new ContentControl();
         private readonly Border _menuHost = new Border { Visibility = Visibility.Collapsed };
+        private readonly Grid _body = new Grid();
 
         public Ribbon()
         {
@@ -46,18 +48,22 @@ namespace Fluent
             _menuHost.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler(MenuButton_Click));
             _tabs.SetResourceReference(BackgroundProperty, "RibbonBackgroundBrush");
 
-            Grid body = new Grid();
-            body.Children.Add(_tabs);
-            body.Children.Add(_menuHost);
+            _body.Children.Add(_tabs);
+            _body.Children.Add(_menuHost);
 
             DockPanel root = new DockPanel();
             root.SetResourceReference(Panel.BackgroundProperty, "RibbonBackgroundBrush");
             root.Children.Add(top);
-            root.Children.Add(body);
+            root.Children.Add(_body);
             Content = root;
 
             _fileButton.Checked += (sender, e) => ShowMenu(true);
             _fileButton.Unchecked += (sender, e) => ShowMenu(false);
+            Loaded += (sender, e) =>
+            {
+                Window window = Window.GetWindow(this);
+                if (window != null) window.SizeChanged += (s, args) => FitMenuToWindow();
+            };
         }
 
         /// <summary>
@@ -89,6 +95,21 @@ namespace Fluent
         {
             _menuHost.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
             _tabs.Visibility = show ? Visibility.Collapsed : Visibility.Visible;
+            FitMenuToWindow();
+        }
+
+        /// <summary>
+        /// The ribbon may be given unlimited height (an Auto row), so the open backstage is given
+        /// the height from its top to the bottom of the window, and its pages scroll within it.
+        /// </summary>
+        private void FitMenuToWindow()
+        {
+            Window window = Window.GetWindow(this);
+            FrameworkElement windowContent = (window != null) ? window.Content as FrameworkElement : null;
+            if (_menuHost.Visibility == Visibility.Visible && windowContent != null)
+            {
+                _menuHost.Height = Math.Max(0, windowContent.ActualHeight - _body.TranslatePoint(new Point(), windowContent).Y);
+            }
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ using Bible.Common.Actions;
 using Bible.Common.Data;
 using Bible.Controls;
 using Bible.Controls.FontDialog;
+using Bible.Module.Common.Controls;
 using Bible.Module.Common.Plugin;
 using Bible.Module.Common.Plugin.Commands;
 using Bible.Module.Common.Plugin.CommonCommands;
@@ -122,6 +123,10 @@ namespace BibleWPF
         /// handlers do not apply the values back.
         /// </summary>
         private bool _isUpdatingFontValues = false;
+        /// <summary>
+        /// The search result panels by their index; each is made for the first results sent to it.
+        /// </summary>
+        private readonly Dictionary<int, Controls.SearchResultsPanel> _searchResultPanels = new Dictionary<int, Controls.SearchResultsPanel>();
 
         #region Class functions
 
@@ -153,6 +158,7 @@ namespace BibleWPF
 
                 Closing += MainWindow_Closing;
                 Loaded += MainWindow_Loaded;
+                MessengerSearchResults.Results += MessengerSearchResults_Results;
 
                 // Each plugin is initialised with a reference to this window; a failure in one
                 // plugin is reported and the loop goes on with the rest.
@@ -837,6 +843,20 @@ namespace BibleWPF
         }
 
         /// <summary>
+        /// Leaving the backstage accepts the plugin pages of its Options tab, as OK does in the
+        /// launcher dialog.
+        /// </summary>
+        private void Backstage_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue) return;
+            foreach (TabItem item in RibbonBackStageAboutProgram.Items)
+            {
+                IConfigurationPage page = item.Content as IConfigurationPage;
+                if (page != null) page.ConfigurationAccept();
+            }
+        }
+
+        /// <summary>
         /// Stored theme applied at once, then tools before panels, so panel buttons are added to
         /// the View tab after its tool groups.
         /// </summary>
@@ -968,6 +988,23 @@ namespace BibleWPF
             {
                 MessengerInfoMessage.SendExceptionMessage(this, eX);
             }
+        }
+
+        /// <summary>
+        /// Shows search results in the panel of their index, docked at the bottom as the plugin
+        /// panels are; later results for that index replace its items.
+        /// </summary>
+        private void MessengerSearchResults_Results(object sender, SearchResultsEventArgs e)
+        {
+            Controls.SearchResultsPanel panel;
+            if (!_searchResultPanels.TryGetValue(e.PanelIndex, out panel))
+            {
+                panel = new Controls.SearchResultsPanel();
+                _searchResultPanels.Add(e.PanelIndex, panel);
+            }
+            panel.ShowSearchResult(e.SearchResults);
+            dockPnlCtrl_DockPanelShowHide(this, new PanelCreationEventArgs(panel, true, String.Format(Properties.Resources.PanelNumberText, e.PanelIndex + 1),
+                                                                           new Image(), AllowDockType.Bottom, "SearchResultPanel" + e.PanelIndex));
         }
 
         /// <summary>
