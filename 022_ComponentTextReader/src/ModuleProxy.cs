@@ -182,13 +182,10 @@ namespace Component.TextReader
             _synthesizer.SpeakAsyncCancelAll();
 
             // The voice of the document's language, as matched when "Read" was offered.
-            foreach (var _sv in _systemSpeachVoices)
+            var _voice = FindVoice(language);
+            if (_voice != null)
             {
-                if (_sv.Enabled && _sv.VoiceInfo.Culture.Name.StartsWith(language, StringComparison.OrdinalIgnoreCase))
-                {
-                    _synthesizer.SelectVoice(_sv.VoiceInfo.Name);
-                    break;
-                }
+                _synthesizer.SelectVoice(_voice.VoiceInfo.Name);
             }
 
             _synthesizer.SpeakAsync(textToAdd);
@@ -225,6 +222,25 @@ namespace Component.TextReader
         }
 
         /// <summary>
+        /// The first enabled installed voice of a language, or null.
+        /// </summary>
+        InstalledVoice FindVoice( string language )
+        {
+            foreach( var _sv in _systemSpeachVoices )
+            {
+                // A voice matches when its culture name begins with the document language, so
+                // "pl" matches "pl-PL" and "EN" matches "en-GB" regardless of case.
+                if( ( _sv.Enabled ) &&
+                    ( _sv.VoiceInfo.Culture.Name.StartsWith( language, StringComparison.OrdinalIgnoreCase ) || 
+                    _sv.VoiceInfo.Culture.Name.Equals(language, StringComparison.OrdinalIgnoreCase)))
+                {
+                    return _sv;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Builds the context-menu entries for one request; nothing is offered when the document
         /// has no language.
         /// </summary>
@@ -232,19 +248,7 @@ namespace Component.TextReader
         {
             if( !string.IsNullOrEmpty( e.DocumentLanguage ) )
             {
-                var _insertVoice = false;
-
-                foreach( var _sv in _systemSpeachVoices )
-                {
-                    // A voice matches when its culture name begins with the document language, so
-                    // "pl" matches "pl-PL" and "EN" matches "en-GB" regardless of case.
-                    if( ( _sv.Enabled ) &&
-                        ( _sv.VoiceInfo.Culture.Name.StartsWith( e.DocumentLanguage, StringComparison.OrdinalIgnoreCase ) || 
-                        _sv.VoiceInfo.Culture.Name.Equals(e.DocumentLanguage, StringComparison.OrdinalIgnoreCase)))
-                    {
-                        _insertVoice = true;
-                    }
-                }
+                var _insertVoice = FindVoice( e.DocumentLanguage ) != null;
 
                 var _menuItemToBeShowed = new Collection<object>();
 
