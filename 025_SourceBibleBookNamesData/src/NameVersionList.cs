@@ -52,10 +52,9 @@ namespace Source.BibleBookNamesData
         private void ParseVersionList(string versions)
         {
             // Both ';' and ',' count as separators, so a name cannot contain a comma. Empty
-            // entries are removed, but a name made only of spaces survives as an empty string
-            // after Trim. A null argument throws.
+            // entries and names made only of spaces are removed. A null argument throws.
             string[] nameArray = versions.Split(new char[] { ';', ',' },
-                                                StringSplitOptions.RemoveEmptyEntries);
+                                                StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             // Each parse replaces the whole list, so setting VersionListString overwrites the
             // names instead of appending to them.
             base.Clear();

@@ -327,9 +327,9 @@ namespace Source.BibleData
 
         public override int GetHashCode()
         {
-            // The nine-digit code fits in an int, so "043003016" hashes to 43003016. Equal parts
-            // give equal codes and so equal hashes.
-            return int.Parse(ToString());
+            // The nine-digit code fits in an int, so "043003016" hashes to 43003016, and a
+            // reference without a book hashes to 0. Equal parts give equal codes and so equal hashes.
+            return ToString().Length > 0 ? int.Parse(ToString()) : 0;
         }
 
         /// <summary>
@@ -493,13 +493,13 @@ namespace Source.BibleData
             }
 
             // Return true if the fields match:
-            return base.Equals(obj) && Book == v.Book && Chapter == v.Chapter && Verse == v.Verse;
+            return Book == v.Book && Chapter == v.Chapter && Verse == v.Verse;
         }
 
         public bool Equals(VerseNumber p)
         {
             // Return true if the fields match:
-            return base.Equals(p) && Book == p.Book && Chapter == p.Chapter && Verse == p.Verse;
+            return (object)p != null && Book == p.Book && Chapter == p.Chapter && Verse == p.Verse;
         }
     }
 }

@@ -160,12 +160,13 @@ namespace Source.BibleData
                         }
                         if (VerseTo.Chapter.HasValue)
                         {
-                            // The end's chapter is written only when it differs from the start's.
-                            if (VerseFrom.Chapter != VerseTo.Chapter)
+                            // The end's chapter is written only when its book or chapter differs
+                            // from the start's, and then its verse is written too.
+                            if (VerseFrom.Book != VerseTo.Book || VerseFrom.Chapter != VerseTo.Chapter)
                             {
-                                value = value + " " + VerseTo.Chapter + chapterVerseSeparator;
+                                value = value + (VerseFrom.Book != VerseTo.Book ? " " : "") + VerseTo.Chapter + chapterVerseSeparator;
                             }
-                            if (VerseTo.Verse.HasValue && VerseFrom.Verse != VerseTo.Verse)
+                            if (VerseTo.Verse.HasValue && (VerseFrom.Book != VerseTo.Book || VerseFrom.Chapter != VerseTo.Chapter || VerseFrom.Verse != VerseTo.Verse))
                             {
                                 value = value + VerseTo.Verse;
                             }

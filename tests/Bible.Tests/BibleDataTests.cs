@@ -75,6 +75,9 @@ namespace Bible.Tests
             Assert.Equal(new[] { "001001002", "001001003" }, bible.ReadBibleText(new VerseRange("001001002", "001001003")).Select(v => v.Location.ToString()));
             Assert.Equal(new[] { "001001003", "001002001" }, bible.ReadBibleText(new VerseRange("001001003", "001002001")).Select(v => v.Location.ToString()));
             Assert.Equal(3, bible.ReadBibleText(new VerseRangeCollection("001001001-001001002;043003016-043003016")).Count);
+            _bible.AddBibleVerse("043001001", "In the beginning was the Word.");
+            Assert.Equal(new[] { "001002001", "001002002", "043001001" }, bible.ReadBibleText(new VerseRange("001002001", "043001001")).Select(v => v.Location.ToString()));
+            Assert.Equal(6, bible.ReadBibleText(new VerseRange("001001001", "043001001")).Count);
 
             // The reference links and tooltips read through the leading translation.
             object selected = CommonFunctions.GetObjectFromSettingsBucket<object>("SelectedBibles");
@@ -90,6 +93,18 @@ namespace Bible.Tests
             {
                 SettingsBucket.DataBucket["SelectedBibles"] = selected;
             }
+        }
+
+        [Fact]
+        public void VerseReferencesCompareAndFormatByValue()
+        {
+            Assert.True(new VerseNumber(1, 2, 3).Equals(new VerseNumber(1, 2, 3)));
+            Assert.True(new VerseNumber(1, 2, 3).Equals((object)new VerseNumber(1, 2, 3)));
+            Assert.Equal(new VerseNumber().GetHashCode(), new VerseNumber().GetHashCode());
+
+            var books = new Collection<BibleBook> { _bible.BibleBooks[0], new BibleBook { FullName = "Exodus", ShortName = "Exo" } };
+            Assert.Equal("Gen 1:2 - 2:2", new VerseRange("001001002", "001002002").ToString(books, true, ":"));
+            Assert.Equal("Genesis 1:1 - Exodus 1:1", new VerseRange("001001001", "002001001").ToString(books, false, ":"));
         }
 
         [Fact]

@@ -70,6 +70,15 @@ namespace Bible.Tests
         }
 
         [Fact]
+        public void CsvFieldsKeepTheirQuotesDelimitersAndPlaces()
+        {
+            var csv = new CsvOperation();
+            Assert.Equal(new[] { "a,b", "", "c" }, csv.fromCSV("\"a,b\",,c", '"', ','));
+            Assert.Equal(new[] { "a,b", "c" }, csv.fromCSV("'a,b',c", '\'', ','));
+            Assert.Equal(new[] { "a,b", "c" }, csv.fromCSV(csv.toCSV(new[] { "a,b", "c" }, '"', ','), '"', ','));
+        }
+
+        [Fact]
         public void SchemaInsertAndReadBackThroughSupport()
         {
             CreateSource();

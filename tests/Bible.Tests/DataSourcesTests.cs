@@ -54,6 +54,7 @@ namespace Bible.Tests
                 Assert.Equal("Two second", hit.Text);
                 Assert.Equal("Two", hit.ResourceLocation.GetBookChapter().Title);
                 Assert.Empty(BookInfo.Search(new BookSearchParameters(new Collection<BookInfo> { found }, "missing", false)));
+                Assert.Equal(new[] { "Two second" }, BookInfo.Search(new BookSearchParameters(new Collection<BookInfo> { found }, "first second", false)).Select(t => t.Text));
             }
             finally
             {
@@ -85,6 +86,13 @@ namespace Bible.Tests
                 comment.CommentText = "Changed";
                 found.UpdateComment(comment);
                 Assert.Equal("Changed", Assert.Single(found.GetCommentFor(new VerseNumber(43, 3, 16))).CommentText);
+
+                // A range into the next chapter covers the rest of its first chapter.
+                comment.Location = new VerseRangeCollection { new VerseRange(new VerseNumber(43, 3, 16), new VerseNumber(43, 4, 2)) };
+                found.UpdateComment(comment);
+                Assert.Single(found.GetCommentFor(new VerseNumber(43, 3, 20)));
+                Assert.Single(found.GetCommentFor(new VerseNumber(43, 4, 1)));
+                Assert.Empty(found.GetCommentFor(new VerseNumber(43, 4, 3)));
 
                 found.DeleteComment(comment.CommentId);
                 Assert.Empty(found.GetCommentFor(new VerseNumber(43, 3, 16)));

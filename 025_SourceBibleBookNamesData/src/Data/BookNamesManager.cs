@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data.SqlServerCe;
 using System.IO;
+using System.Linq;
 using System.Transactions;
 using Bible.Common;
 using Bible.Common.Data;
@@ -78,12 +79,13 @@ namespace Source.BibleBookNamesData.Data
         {
             string connectionString = SqlCeDataManagerSupport.CreateConnectionString(_sourceLocation);
             var bookNamess = new BookNameVersions();
-            string commandText = "SELECT BookId, Names FROM BookNames ORDER BY BookId ASC";
+            string commandText = "SELECT BookId, Names FROM BookNames WHERE BookId = @BookId";
             try
             {
                 using (var connection = new SqlCeConnection(connectionString))
                 {
                     var command = new SqlCeCommand(commandText, connection);
+                    SqlCeDataManagerSupport.AddSqlParameter(command, "@BookId", bookId);
                     connection.Open();
                     using (SqlCeDataReader dr = command.ExecuteReader())
                     {
@@ -93,10 +95,10 @@ namespace Source.BibleBookNamesData.Data
                                 SqlCeDataManagerSupport.GetInt32(dr, "BookId"),
                                 SqlCeDataManagerSupport.GetString(dr, "Names")
                                 );
-                            // NameVersions is the shared static cache. If the cache is already
-                            // loaded, these rows are added to it again, giving duplicates. The
-                            // bookId argument is not used to filter the rows.
-                            bookNamess.NameVersions.Add(item);
+                            // NameVersions is the shared static cache, so the row is added only
+                            // when the cache does not hold its book yet.
+                            if (!bookNamess.NameVersions.Any(n => n.BookNumber == item.BookNumber))
+                                bookNamess.NameVersions.Add(item);
                         }
                     }
                     connection.Close();

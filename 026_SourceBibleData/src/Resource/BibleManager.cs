@@ -165,14 +165,14 @@ namespace Source.BibleData.Resource
 
             string SQL = "";
 
-            // There are three query shapes. A range across chapters filters exactly in the loop
-            // below. A range within one chapter with an end verse uses SQL bounds on the verse. A
-            // range within one chapter without an end verse runs from the start verse to the end
+            // There are three query shapes. A range across chapters or books filters exactly in the
+            // loop below. A range within one chapter with an end verse uses SQL bounds on the verse.
+            // A range within one chapter without an end verse runs from the start verse to the end
             // of the chapter.
-            if (textRange.VerseFrom.Chapter != textRange.VerseTo.Chapter)
+            if (textRange.VerseFrom.Book != textRange.VerseTo.Book || textRange.VerseFrom.Chapter != textRange.VerseTo.Chapter)
             {
                 SQL = "SELECT VerseText, Book, Chapter, Verse, TextType, Sequence FROM BibleVerse " +
-                          "WHERE Book>=@BookFrom AND Chapter>=@ChapterFrom AND Book<=@BookTo AND Chapter<=@ChapterTo" +
+                          "WHERE (Book>@BookFrom OR (Book=@BookFrom AND Chapter>=@ChapterFrom)) AND (Book<@BookTo OR (Book=@BookTo AND Chapter<=@ChapterTo))" +
                           " ORDER BY Book ASC, Chapter ASC, Verse ASC, Sequence ASC";
             }
             else if (textRange.VerseTo.Verse != null)
@@ -200,7 +200,7 @@ namespace Source.BibleData.Resource
 
                     // Verse parameters are only added for the single-chapter queries that name
                     // them. A missing start verse means verse 1.
-                    if (textRange.VerseFrom.Chapter == textRange.VerseTo.Chapter)
+                    if (textRange.VerseFrom.Book == textRange.VerseTo.Book && textRange.VerseFrom.Chapter == textRange.VerseTo.Chapter)
                     {
                         SqlCeDataManagerSupport.AddSqlParameter(command, "@VerseFrom", (textRange.VerseFrom.Verse != null) ? textRange.VerseFrom.Verse : 1);
                         if (textRange.VerseTo.Verse != null)
@@ -219,11 +219,10 @@ namespace Source.BibleData.Resource
                             VerseNumber vn = new VerseNumber(SqlCeDataManagerSupport.GetInt32(dataReader, "Book"), SqlCeDataManagerSupport.GetInt32(dataReader, "Chapter"),
                                                                     SqlCeDataManagerSupport.GetInt32(dataReader, "Verse"));
 
-                            // In the multi-chapter case the SQL compares book and chapter
-                            // separately, which can let in rows outside the range. Each row is
-                            // therefore compared with the full start and end verse. Rows come
+                            // In the multi-chapter case the SQL bounds only book and chapter, so
+                            // each row is compared with the full start and end verse. Rows come
                             // sorted, so the loop can stop at the first row past the end.
-                            if (textRange.VerseFrom.Chapter != textRange.VerseTo.Chapter)
+                            if (textRange.VerseFrom.Book != textRange.VerseTo.Book || textRange.VerseFrom.Chapter != textRange.VerseTo.Chapter)
                             {
                                 if (vn < textRange.VerseFrom) continue;
                                 if (vn > textRange.VerseTo) break;
@@ -356,9 +355,11 @@ namespace Source.BibleData.Resource
                     }
 
                     // Every added word leaves a trailing " OR " of exactly four characters, which
-                    // is cut off here. With no usable words the text becomes "WHERE ()".
+                    // is cut off here. With no usable words nothing is found.
                     if (parameterIndex > 0)
                         sb.Length -= 4;
+                    else
+                        return verses;
 
                     sb.Append(")");
 
@@ -417,9 +418,9 @@ namespace Source.BibleData.Resource
                 words = CsvOperation.ParseString(searchParameters.FindWhat); //This needed to reset the wildcard chars.
                 // Blank words (a trailing space gives one) are left out, as in the LIKE step above;
                 // an empty alternative would match every verse.
-                string sentence = string.Join("|", words.Where(w => !string.IsNullOrEmpty(w.Trim())));
+                string sentence = string.Join("|", words.Where(w => !string.IsNullOrEmpty(w.Trim())).Select(Regex.Escape));
                 sentence = @"\b(" + sentence + @")\b";
-                sentence = sentence.Replace("*", "[a-zA-Z0-9]*");
+                sentence = sentence.Replace(@"\*", "[a-zA-Z0-9]*");
                 sentence = sentence.Replace("%", "[a-zA-Z0-9]*");
                 Regex regEx = new Regex(sentence, (searchParameters.CaseSensitiveSearch) ? RegexOptions.None : RegexOptions.IgnoreCase);
                 // The regex is built from the raw search text, so "*" and "%" become a

@@ -581,7 +581,7 @@ namespace Source.BookData.Data
                     SqlCeCommand cmd = new SqlCeCommand();
                     StringBuilder statement = new StringBuilder("SELECT CT.Id, CT.Text, CT.SequenceNo, " +
                         "CT.Data, CT.DataName, CT.Type, CT.BookChapterId FROM ChapterText CT " +
-                        "JOIN BookChapter BC ON CT.BookChapterId=BC.Id WHERE ");
+                        "JOIN BookChapter BC ON CT.BookChapterId=BC.Id WHERE (");
 
                     // Build search words statement
                     int wordNo = 0;
@@ -610,15 +610,17 @@ namespace Source.BookData.Data
                         }
                     }
                     // This removes the trailing " OR " (four characters) left by the last appended
-                    // word.
+                    // word. Without a word nothing is searched in this book.
                     if (wordNo > 0)
                     {
                         // Get rid of the last " OR" clause
                         statement.Length = statement.Length - 4;
                     }
+                    else
+                        continue;
 
                     // Append and also filter by paragraph type
-                    statement.Append(" ");
+                    statement.Append(") ");
                     // Only paragraph texts are returned, ordered by chapter and then by position
                     // within the chapter.
                     statement.AppendFormat("AND CT.Type = {0} ORDER BY BC.SequenceNo ASC, CT.SequenceNo ASC",

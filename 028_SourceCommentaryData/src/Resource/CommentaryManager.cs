@@ -165,15 +165,15 @@ namespace Source.CommentaryData.Resource
             if (commentLocation.Verse.HasValue)
             {
                 // A NULL FromVerse or ToVerse marks a range open at that end, so whole-chapter
-                // comments match any verse in the chapter.
-                SQL = @"SELECT cl.FromBook, cl.FromChapter, cl.FromVerse, cl.ToBook, cl.ToChapter, cl.ToVerse, cl.CommentId, c.Text, c.Header FROM CommentLocation cl JOIN Comment c ON cl.CommentId = c.CommentId WHERE cl.FromBook <= @Book AND cl.ToBook >= @Book AND cl.FromChapter <= @Chapter AND cl.ToChapter >= @Chapter AND (cl.FromVerse <= @Verse OR cl.FromVerse IS NULL) AND (cl.ToVerse >= @Verse OR cl.ToVerse IS NULL) ORDER BY cl.FromBook, cl.FromChapter, cl.FromVerse, cl.CommentId";
+                // comments match any verse in the chapter. Verses count only in the range's first
+                // and last chapter.
+                SQL = @"SELECT cl.FromBook, cl.FromChapter, cl.FromVerse, cl.ToBook, cl.ToChapter, cl.ToVerse, cl.CommentId, c.Text, c.Header FROM CommentLocation cl JOIN Comment c ON cl.CommentId = c.CommentId WHERE (cl.FromBook < @Book OR (cl.FromBook = @Book AND (cl.FromChapter < @Chapter OR (cl.FromChapter = @Chapter AND (cl.FromVerse <= @Verse OR cl.FromVerse IS NULL))))) AND (cl.ToBook > @Book OR (cl.ToBook = @Book AND (cl.ToChapter > @Chapter OR (cl.ToChapter = @Chapter AND (cl.ToVerse >= @Verse OR cl.ToVerse IS NULL))))) ORDER BY cl.FromBook, cl.FromChapter, cl.FromVerse, cl.CommentId";
             }
             else 
             {
                 // Without a verse, every location overlapping the book and chapter matches,
-                // whatever its verse bounds. Chapter bounds are compared on their own, so a range
-                // spanning books can miss chapters in its middle book.
-                SQL = @"SELECT cl.FromBook, cl.FromChapter, cl.FromVerse, cl.ToBook, cl.ToChapter, cl.ToVerse, cl.CommentId, c.Text, c.Header FROM CommentLocation cl JOIN Comment c ON cl.CommentId = c.CommentId WHERE cl.FromBook <= @Book AND cl.ToBook >= @Book AND cl.FromChapter <= @Chapter AND cl.ToChapter >= @Chapter ORDER BY cl.FromBook, cl.FromChapter, cl.FromVerse, cl.CommentId";
+                // whatever its verse bounds. Chapters count only in the range's first and last book.
+                SQL = @"SELECT cl.FromBook, cl.FromChapter, cl.FromVerse, cl.ToBook, cl.ToChapter, cl.ToVerse, cl.CommentId, c.Text, c.Header FROM CommentLocation cl JOIN Comment c ON cl.CommentId = c.CommentId WHERE (cl.FromBook < @Book OR (cl.FromBook = @Book AND cl.FromChapter <= @Chapter)) AND (cl.ToBook > @Book OR (cl.ToBook = @Book AND cl.ToChapter >= @Chapter)) ORDER BY cl.FromBook, cl.FromChapter, cl.FromVerse, cl.CommentId";
             }
 
             try {

@@ -58,12 +58,12 @@ namespace Bible.Data.Common
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        private string QuoteStr(string value, Char QuoteChar)
+        private string QuoteStr(string value, Char QuoteChar, Char Delimiter)
         {
             string quotedStr;
-            // Only values with a space or the quote character get wrapped, and each embedded quote
-            // is doubled so that extractQuotedStr can undo it.
-            if (value.Contains(" ") || value.Contains(QuoteChar))
+            // Only values with a space, the delimiter or the quote character get wrapped, and each
+            // embedded quote is doubled so that extractQuotedStr can undo it.
+            if (value.Contains(" ") || value.Contains(Delimiter) || value.Contains(QuoteChar))
             {
                 quotedStr = QuoteChar.ToString();
 
@@ -86,7 +86,7 @@ namespace Bible.Data.Common
         /// </summary>
         /// <param name="toPerse">string to analyze</param>
         /// <returns>a collection of strings analyzed out</returns>
-        public StringCollection ParseQuotedStrings(string toPerse, Char QuteChar, Char Delimiter, int line)
+        public StringCollection ParseQuotedStrings(string toPerse, Char QuoteChar, Char Delimiter, int line)
         {
             StringCollection quotedTextCollection = new StringCollection();
             string tempString = "";
@@ -97,8 +97,6 @@ namespace Bible.Data.Common
             {
                 for (int i = 0; i < toPerse.Length; i++)
                 {
-                    // Quote matching uses the QuoteChar field, not the QuteChar parameter, so
-                    // callers always get the field's value.
                     if (toPerse[i] != QuoteChar && toPerse[i] != Delimiter)
                     {
                         tempString += toPerse[i];
@@ -108,18 +106,13 @@ namespace Bible.Data.Common
                         if (hasQuote == false)
                         {
                             string tmpStr = extractQuotedStr(tempString, QuoteChar);
-                            // Empty fields from adjacent delimiters are dropped here, unlike the
-                            // final field, which is always added.
-                            if (!string.IsNullOrEmpty(tmpStr))
-                            {
-                                quotedTextCollection.Add(tmpStr);
-                            }
+                            quotedTextCollection.Add(tmpStr);
                             tempString = "";
                         }
                         else
                             tempString += toPerse[i];
                     }
-                    else if (i != 0 && ((toPerse[i] == QuoteChar && i != 0) && toPerse[i - 1] == Delimiter))
+                    else if (toPerse[i] == QuoteChar && (i == 0 || toPerse[i - 1] == Delimiter))
                     {
                         hasQuote = true;
                         tempString += toPerse[i];
@@ -150,8 +143,8 @@ namespace Bible.Data.Common
                 lineErrors.Add(line);
             }
 
-            // The last field has no trailing delimiter, so it is flushed here even if empty; an
-            // empty input yields one empty string.
+            // The last field has no trailing delimiter, so it is flushed here; an empty input
+            // yields one empty string.
             quotedTextCollection.Add(extractQuotedStr(tempString, QuoteChar));
             tempString = "";
 
@@ -194,7 +187,7 @@ namespace Bible.Data.Common
             foreach (string s in textlines)
             {
                 // Every value gets a delimiter after it, and the final one is removed below.
-                csvStr += QuoteStr(s, QuoteChar) + Delimiter;
+                csvStr += QuoteStr(s, QuoteChar, Delimiter) + Delimiter;
             }
             if (csvStr.Length > 0)
                 csvStr = csvStr.Remove(csvStr.Length - 1);  // trim off endline delimiter.
@@ -204,12 +197,7 @@ namespace Bible.Data.Common
 
         public static string[] ParseString(string searchString)
         {
-            // With a space delimiter, the leading space lets a quoted first phrase be seen as
-            // opening a field, so "a b" c yields two terms.
-            searchString = " " + searchString;
-
             CsvOperation csvOp = new CsvOperation();
-            // must include leading delimiter for seperation to capture first string seperated by space.
             string[] sList = csvOp.fromCSV(searchString, '"', ' ');
             return sList;
         }
