@@ -287,8 +287,8 @@ namespace Component.BibleView {
             }
 
             if (viewContainer != null && isVisible) {
-                // Switching happens only when focus moves to a container of another document, so
-                // activating containers within one document leaves m_viewDocument alone.
+                // Switching happens only when focus moves to a container of another document;
+                // within one document only the active container follows the focus.
                 if (this.m_viewDocument != viewContainer.ParentViewDocument) {
                     m_viewDocument = viewContainer.ParentViewDocument;
                     m_viewDocument.SetActiveViewContainer(viewContainer);
@@ -300,6 +300,9 @@ namespace Component.BibleView {
                     // The line wrap button follows the document just activated, as each document
                     // keeps its own wrap state.
                     this.m_lineWrapCommandDef.IsChecked = this.m_viewDocument.LineWrap;
+                }
+                else {
+                    m_viewDocument.SetActiveViewContainer(viewContainer);
                 }
             }
         }
@@ -381,8 +384,8 @@ namespace Component.BibleView {
             foreach (BibleViewBase viewBase in m_viewPlugins) {
                 viewBase.ActivatingButton.DynamicButtonDescription.Click += new System.Windows.RoutedEventHandler(ViewTypechanged_Click);
                 // Each plug-in supplies its own activation button; all of them go into the
-                // new-view group, not viewManagementGroup.
-                viewGroup.ToolItems.Add(viewBase.ActivatingButton);
+                // view management group.
+                viewManagementGroup.ToolItems.Add(viewBase.ActivatingButton);
             }
 
             viewManagementStrip.LocalConfiguration = new LocalConfigurationDefinition();
@@ -543,9 +546,9 @@ namespace Component.BibleView {
         /// </summary>
         /// <param name="filename">The filename.</param>
         private bool WriteConfiguration(string filename) {
-            // Requires at least one view plug-in; with none, m_currentViewType is null and this
-            // line throws before the try block.
-            this.BibleViewConfiguration.DefaultViewType = this.m_currentViewType.ToString();
+            // With no view plug-in, m_currentViewType is null and the saved default is kept.
+            if (this.m_currentViewType != null)
+                this.BibleViewConfiguration.DefaultViewType = this.m_currentViewType.ToString();
             this.BibleViewConfiguration.LineWrap = this.m_lineWrapCommandDef.IsChecked;
 
             try {

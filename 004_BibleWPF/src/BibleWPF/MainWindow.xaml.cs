@@ -340,6 +340,7 @@ namespace BibleWPF
                         foreach (var toolStrip in toolCtrl.ToolStrips)
                         {
                             RibbonGroupBox newToolGroup = CreateToolGroup(toolStrip);
+                            if (newToolGroup == null) continue;
                             int toolIndex = 0;
 
                             // Add any items I can now
@@ -399,8 +400,7 @@ namespace BibleWPF
         }
 
         /// <summary>
-        /// Returns null after reporting an error; the caller adds tool items to the result without
-        /// checking it.
+        /// Returns null after reporting an error; the caller then skips that strip.
         /// </summary>
         private RibbonGroupBox CreateToolGroup(CommandStrip commandStrip)
         {
@@ -689,6 +689,7 @@ namespace BibleWPF
                                                                             propertyGroup.IsLauncherEnabled = true;
                                                                             propertyGroup.Tag =
                                                                                 localCtrl.LocalConfiguration;
+                                                                            propertyGroup.LauncherClick -= newToolGroup_LauncherClick;
                                                                             propertyGroup.LauncherClick +=
                                                                                 newToolGroup_LauncherClick;
 

@@ -398,7 +398,10 @@ namespace Component.BibleManager.DockPanel
 							// The chosen name is written back to the configuration only when a
 							// menu item carries it as its Tag. Custom group items exist only after
 							// the menu has been opened once.
-							_explorerConfiguration.GroupNameToShow = groupName;
+							if (_explorerConfiguration != null)
+							{
+								_explorerConfiguration.GroupNameToShow = groupName;
+							}
 						}
 					}
 				}

@@ -213,8 +213,8 @@ namespace Component.BibleSearch.Controls
                 }
 
                 // Trims from the end so that after the insert below the list holds at most
-                // MaxHistoryItems entries, newest first.
-                while (_historySearchPhrases.Count >= MaxHistoryItems)
+                // MaxHistoryItems entries, newest first; nothing is trimmed when no insert follows.
+                while ((_historySearchPhrases.Count >= MaxHistoryItems) && (!_cbSearchParam.Text.Equals(_historySearchPhrases[0])))
                 {
                     _historySearchPhrases.RemoveAt(_historySearchPhrases.Count-1);
                 }

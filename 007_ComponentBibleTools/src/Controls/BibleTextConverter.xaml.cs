@@ -144,7 +144,7 @@ namespace Component.BibleTools.Controls
 
 
         /// <summary>
-        /// Errors here are reported and swallowed, so the caller still reports the import as
+        /// Errors here are reported and passed on, so the caller does not report the import as
         /// finished.
         /// </summary>
         private void ImportTextFile(BibleInfo bible, string source)
@@ -163,9 +163,8 @@ namespace Component.BibleTools.Controls
                 // character into line breaks and "§" into the "=" used below.
                 textToEncode = DeCodeString(textToEncode);
 
-                // String.Trim returns a new string; the result is discarded, so leading and
-                // trailing whitespace stays in the text.
-                textToEncode.Trim();
+                // Leading and trailing whitespace is cut, so the first verse code starts the text.
+                textToEncode = textToEncode.Trim();
                 textToEncode = textToEncode.Replace("\r", "");
 
 
@@ -199,6 +198,7 @@ namespace Component.BibleTools.Controls
             catch (Exception exc)
             {
                 MessengerInfoMessage.SendExceptionMessage(this, string.Format(Properties.Resources.ImportFailedTextError, source), exc);
+                throw;
             }
             finally
             {

@@ -19,7 +19,7 @@ namespace Component.BibleTools.Controls
         /// </summary>
         private Collection<VerseNumber> _deletedVerses;
         /// <summary>
-        /// Set by any verse or section edit; SaveValue clears it on every path.
+        /// Set by any verse or section edit; SaveValue clears it unless writing fails.
         /// </summary>
         private bool _documentChanged;
 
@@ -135,9 +135,10 @@ namespace Component.BibleTools.Controls
             {
                 VerseText lastVerse = verses.LastOrDefault();
                 // The new number follows the last verse, e.g. 17 gives 18; a null number stays
-                // null.
-                int? nextVerse = lastVerse.Location.Verse + 1;
-                verses.Add(new VerseText(lastVerse.Bible, new VerseNumber(lastVerse.Location.Book, lastVerse.Location.Chapter, nextVerse), ""));
+                // null. An empty chapter starts at verse 1.
+                BibleBook book = (BibleBook)this.cmbBook.SelectedItem;
+                VerseNumber location = lastVerse != null ? new VerseNumber(lastVerse.Location.Book, lastVerse.Location.Chapter, lastVerse.Location.Verse + 1) : new VerseNumber(book.Code.Book, this.cmbChapter.SelectedIndex + 1, 1);
+                verses.Add(new VerseText(book.Bible, location, ""));
                 this.LbChapterVerses.ItemsSource = null;
                 this.LbChapterVerses.ItemsSource = verses;
                 this._documentChanged = true;
@@ -260,12 +261,13 @@ namespace Component.BibleTools.Controls
         {
             if (this._documentChanged)
             {
-                // Yes saves and closes, No closes without saving, and Cancel or dismissing the box
-                // keeps the window open.
+                // Yes saves and closes (or keeps the window open if saving fails), No closes
+                // without saving, and Cancel or dismissing the box keeps the window open.
                 switch (MessageBox.Show(this, Properties.Resources.AskToSaveBibleTextChanges, Properties.Resources.SaveChangesText, MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.Yes))
                 {
                     case MessageBoxResult.Yes:
                         this.SaveValue();
+                        e.Cancel = this._documentChanged;
                         break;
 
                     case MessageBoxResult.No:
@@ -324,10 +326,11 @@ namespace Component.BibleTools.Controls
 
         private void SaveValue()
         {
-            // Nothing is written unless translation, book and chapter are all selected.
-            if ((this.cmbBook.SelectedItem != null) && (this.cmbChapter.SelectedItem != null) && (this.cmbTranslations.SelectedItem != null))
+            // Nothing is written unless book and chapter are selected. The book's own translation
+            // is used, as the translation list may already show another one or none.
+            if ((this.cmbBook.SelectedItem != null) && (this.cmbChapter.SelectedItem != null))
             {
-                BibleInfo bible = this.cmbTranslations.SelectedItem as BibleInfo;
+                BibleInfo bible = ((BibleBook)this.cmbBook.SelectedItem).Bible;
                 if (bible != null)
                 {
                     try
@@ -352,6 +355,7 @@ namespace Component.BibleTools.Controls
                     catch (Exception ex)
                     {
                         MessengerInfoMessage.SendExceptionMessage(this, ex);
+                        return;
                     }
                 }
             }

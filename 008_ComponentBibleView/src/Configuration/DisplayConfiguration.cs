@@ -62,8 +62,8 @@ namespace Component.BibleView.Configuration
 
         static private object Process(object obj, Dictionary<object, object> circular)
         {
-            // A null source gives null. The field loop never gets here with null, because it skips
-            // null fields.
+            // A null source gives null. The field loop never gets here with null, because it copies
+            // null fields itself.
             if (obj == null)
                 return null;
             Type type = obj.GetType();
@@ -128,9 +128,12 @@ namespace Component.BibleView.Configuration
                 {
                     // get the field value 
                     object fieldValue = field.GetValue(obj);
-                    // A null field is left as the new instance's constructor made it.
+                    // A null field is copied as null, whatever the new instance's constructor made.
                     if (fieldValue == null)
+                    {
+                        field.SetValue(toRet, null);
                         continue;
+                    }
 
                     // clone the value, it will perform recursively
                     object objCopy = (circular.ContainsKey(fieldValue)

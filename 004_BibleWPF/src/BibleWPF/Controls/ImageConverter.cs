@@ -53,7 +53,7 @@ namespace BibleWPF.Controls
 
                 Color c = sb.Color;
                 HlsColor hsv = RgbToHls(c);
-                double factor = double.Parse(parameter.ToString());
+                double factor = double.Parse(parameter.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                 hsv.L = hsv.L * factor;
                 Color rgb = HlsToRgb(hsv);
                 // Convert color struct to brush
