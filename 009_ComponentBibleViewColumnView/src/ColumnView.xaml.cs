@@ -267,6 +267,7 @@ namespace Component.BibleView.ColumnView
 
 
                            Collection<VerseText> verses = chaptersInTranslations[columnIndex].Verses;
+                           if (null != verses)
                            foreach (VerseText verse in verses)
                            {
                               // Leading headings and extra information go in before the verse
@@ -316,6 +317,7 @@ namespace Component.BibleView.ColumnView
                                              // the heading sits between the two halves of the
                                              // verse.
                                              rtfView.Document.Blocks.Add(verseParagraph);
+                                             verseParagraph = null;
                                              Paragraph midVersePara = CreateMidTileParagraph(versePart, translation.AlternativeFontName);
                                              rtfView.Document.Blocks.Add(midVersePara);
                                              //close off the old and create a new one!

@@ -231,7 +231,7 @@ namespace Component.BibleView.InterlinearView
                 for (int currentVerse = 0; currentVerse < maxVerse; currentVerse++)
                 {
                     // Show possible preliminary information (Heading)
-                    this.ShowPreliminaryInformationText(textPartTypesToShow, chaptersInTranslations[0].Verses.ElementAtOrDefault(currentVerse), this._rtfRowView, bibleBook.Bible);
+                    this.ShowPreliminaryInformationText(textPartTypesToShow, chaptersInTranslations[0].Verses?.ElementAtOrDefault(currentVerse), this._rtfRowView, bibleBook.Bible);
 
                     Paragraph p = new Paragraph();
                     p.Margin = new Thickness(1, 4.0, 1, 1);
@@ -255,7 +255,7 @@ namespace Component.BibleView.InterlinearView
                         hitCount++;
                         String relevantFontName = c.BibleBook.Bible.AlternativeFontName;
 
-                        if (c.Verses.Count > currentVerse)
+                        if (c.Verses != null && c.Verses.Count > currentVerse)
                         {
                             Paragraph paragraph = new Paragraph();
                             paragraph.Margin = new Thickness(5, 0, 0, 0);

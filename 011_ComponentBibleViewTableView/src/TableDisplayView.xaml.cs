@@ -121,7 +121,7 @@ namespace Component.BibleView.TableView
     }
 
     /// <summary>
-    /// Only paragraphs directly in Document.Blocks are searched, and the first run tagged with a
+    /// The paragraphs in the table's cells are searched, and the first run tagged with a
     /// matching location wins. Character rectangles are relative to the viewport, so adding
     /// VerticalOffset gives a document position. Subtracting half the height centres the verse: top
     /// 300 at offset 0 in a 400-high view scrolls to 100.
@@ -130,7 +130,7 @@ namespace Component.BibleView.TableView
     {
       _rtfTableDisplayView.ScrollToVerticalOffset(0);
       int i = 0;
-      foreach (Block block in _rtfTableDisplayView.Document.Blocks)
+      foreach (Block block in _rtfTableDisplayView.Document.Blocks.OfType<Table>().SelectMany(t => t.RowGroups).SelectMany(g => g.Rows).SelectMany(r => r.Cells).SelectMany(c => c.Blocks))
       {
         i++;
         Paragraph paragraph = block as Paragraph;
@@ -265,17 +265,19 @@ namespace Component.BibleView.TableView
             foreach (Chapter chapter in chapters)
             {
 
-              // A chapter without a book, or with fewer verses than this row index, adds no cell
-              // to this row.
+              // A chapter without a book, or with fewer verses than this row index, gets an
+              // empty cell in this row, so later cells stay under their own translations.
               if (chapter.BibleBook == null)
+              {
+                tableRow1.Cells.Add(new TableCell());
                 continue;
+              }
               string fontName = chapter.BibleBook.Bible.AlternativeFontName;
-              if (chapter.Verses.Count > verseIndex)
+              if (chapter.Verses != null && chapter.Verses.Count > verseIndex)
               {
                 Paragraph paragraph = new Paragraph();
                 var tc1 = new TableCell();
                 tc1.Padding = cellPadding;
-                tc1.Blocks.Add(paragraph);
                 tableRow1.Cells.Add(tc1);
 
                 paragraph.Margin = new Thickness(0.0);
@@ -370,9 +372,11 @@ namespace Component.BibleView.TableView
                     r.Tag = chapter.Verses[verseIndex];
                     paragraph.Inlines.Add(r);
                   }
-                  tc1.Blocks.Add(paragraph);
                 }
+                tc1.Blocks.Add(paragraph);
               }
+              else
+                tableRow1.Cells.Add(new TableCell());
             }
           }
           // Highlighting runs only after the table is complete, because match offsets are taken
@@ -660,7 +664,7 @@ namespace Component.BibleView.TableView
           SupportedCommand copyCommand = new SupportedCommand();
           copyCommand.SupportedCommandType = CommandType.Copy;
           copyCommand.QueryEnableCommmand = new SupportedCommand.EnableCommandDelegate(QueryEnableCommmand);
-          copyCommand.ExecuteCommand = new SupportedCommand.ExecuteCommandDelegate(SaveCallbackFunction);
+          copyCommand.ExecuteCommand = new SupportedCommand.ExecuteCommandDelegate(_rtfTableDisplayView.Copy);
           _commonCommands.Add(copyCommand);
 
           SupportedCommand saveCommand = new SupportedCommand();

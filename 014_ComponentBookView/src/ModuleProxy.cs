@@ -203,9 +203,7 @@ namespace Component.BookView
                 foreach (object aPlugin in _viewPlugins) {
                     if (((BookViewBase)aPlugin).ActivatingButton.HasControls) {
                         ((BookViewBase)aPlugin).ActivatingButton.IsChecked = false;
-                        // The direct cast to ViewContainer runs even where viewControl is null, so
-                        // a visible non-container control throws here.
-                        if (((BookViewBase)aPlugin).GetType().Equals(((ViewContainer)control).CurrentView.GetType())) {
+                        if (viewControl != null && ((BookViewBase)aPlugin).GetType().Equals(viewControl.CurrentView.GetType())) {
                             ((BookViewBase)aPlugin).ActivatingButton.IsChecked = isVisible;
 
                             if (viewControl != null && isVisible == true) {
@@ -422,9 +420,9 @@ namespace Component.BookView
         #region Write configuration
         private bool WriteConfiguration(string filename)
         {
-            // This throws NullReferenceException when no view plugin was found, because
-            // _currentViewType is then null.
-            this.BookViewConfiguration.DefaultViewType = _currentViewType.ToString();
+            // With no view plugin found, _currentViewType is null and the stored type is kept.
+            if (_currentViewType != null)
+                this.BookViewConfiguration.DefaultViewType = _currentViewType.ToString();
             try
             {
                 // StreamWriter overwrites the file. On failure it reports the error and returns

@@ -179,7 +179,7 @@ namespace Component.BookView.StandardView
                     SupportedCommand newCommand2 = new SupportedCommand();
                     newCommand2.SupportedCommandType = CommandType.Copy;
                     newCommand2.QueryEnableCommmand = this.QueryEnableCommmand;
-                    newCommand2.ExecuteCommand = this.SaveCallbackFunction;
+                    newCommand2.ExecuteCommand = this._rtfBookView.Copy;
                     this._commonCommands.Add(newCommand2);
 
                     SupportedCommand newCommand3 = new SupportedCommand();
@@ -262,8 +262,8 @@ namespace Component.BookView.StandardView
 
             this.requestQueue.Enqueue(viewDisplayArgs);
 
-            // A new worker is started only when none is alive. Requests that arrive while a worker
-            // is running are left to its loop.
+            // A new worker is started only when none is draining the queue. Requests that arrive
+            // while a worker is running are left to its loop.
             if (this.newThread == null || !this.newThread.IsAlive)
             {
                 ThreadStart newThreadD = new ThreadStart(this.ProcessTask);
@@ -430,6 +430,9 @@ namespace Component.BookView.StandardView
                         this._rtfBookView.EndInit();
                     }
                 }
+                // Cleared on the UI thread once the queue is drained, so a request that arrives
+                // before this worker thread has exited starts a new worker.
+                this.newThread = null;
             }));
         }
 
@@ -537,7 +540,7 @@ namespace Component.BookView.StandardView
                                     case Source.BookData.BookTextType.ChapterTitle:
                                     case Source.BookData.BookTextType.ParagraphTitleLevel1:
                                     case Source.BookData.BookTextType.ParagraphTitleLevel2:
-                                        if (this.DisplayConfiguration.QuoteFont.BacgroundColour != null)
+                                        if (this.DisplayConfiguration.QuoteFont != null && this.DisplayConfiguration.QuoteFont.BacgroundColour != null)
                                         {
                                             textRange1.ApplyPropertyValue(TextBlock.BackgroundProperty, new SolidColorBrush(this.DisplayConfiguration.QuoteFont.BacgroundColour.Value));
                                         }
@@ -545,12 +548,12 @@ namespace Component.BookView.StandardView
                                         continue;
 
                                     case Source.BookData.BookTextType.InfoText:
-                                        if (this.DisplayConfiguration.QuoteFont.BacgroundColour != null)
+                                        if (this.DisplayConfiguration.QuoteFont != null && this.DisplayConfiguration.QuoteFont.BacgroundColour != null)
                                         {
                                             textRange1.ApplyPropertyValue(TextBlock.BackgroundProperty, new SolidColorBrush(this.DisplayConfiguration.QuoteFont.BacgroundColour.Value));
                                         }
 
-                                        if (this.DisplayConfiguration.QuoteFont.FontWeightValue != null)
+                                        if (this.DisplayConfiguration.QuoteFont != null && this.DisplayConfiguration.QuoteFont.FontWeightValue != null)
                                         {
                                             textRange1.ApplyPropertyValue(TextBlock.FontWeightProperty, this.DisplayConfiguration.QuoteFont.FontWeightValue);
                                         }

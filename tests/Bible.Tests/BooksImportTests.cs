@@ -56,5 +56,33 @@ namespace Bible.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void LegacyIndexWithoutAbbrevOrNameGetsGeneratedOnes()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string index = Path.Combine(folder, "book.inf");
+            File.WriteAllText(index, "[SUBROOT]\nTITLE=Zqx Legacy\n[CHAPTERS]\n1=ch1.txt\n2=ch2.txt\n[NAMES]\n1=First\n");
+            for (int i = 1; i <= 2; i++)
+                File.WriteAllText(Path.Combine(folder, "ch" + i + ".txt"), "head\nhead\nhead\nText\n");
+
+            ImportFinishedEventArgs finished = null;
+            IImportProcessor processor = new LegacyImportProcessor();
+            processor.ImportFinished += (s, e) => finished = e;
+            try
+            {
+                processor.ProcessFile(index, "", "Author");
+
+                Assert.False(finished.IsError, finished.Message);
+                BookInfo book = BookInfo.FindAvailableBooks().Single(b => b.ShortName == "ZQXLEG");
+                Assert.Equal(new[] { "First", "ch2" }, book.Chapters.Select(c => c.Title));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(CommonFunctions.GetApplicationRootFolder(), "Books", "ZQXLEG.bk"));
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace Component.BooksTools.DockPanel
                     BookInfo book = new BookInfo();
 
                     book.Title = bookTitle;
-                    book.ShortName = ArtSections["ABBREV"];
+                    book.ShortName = ArtSections != null && ArtSections.ContainsKey("ABBREV") ? ArtSections["ABBREV"] : null;
                     if (string.IsNullOrEmpty(book.ShortName))
                         book.ShortName = CreateBookShortName(bookTitle);
 
@@ -70,9 +70,9 @@ namespace Component.BooksTools.DockPanel
                         {
                             string chapterFile = (string)chaptersSections[key];
                             string chapterTitle = string.Empty;
-                            // Without a NAMES section the chapter title is the file name without
+                            // Without a NAMES entry the chapter title is the file name without
                             // its extension, e.g. "ch01.txt" gives "ch01".
-                            if(chapterTitles != null)
+                            if(chapterTitles != null && chapterTitles.ContainsKey(key))
                                 chapterTitle = (string)chapterTitles[key];
                             else
                                 chapterTitle = Path.GetFileNameWithoutExtension(chapterFile);

@@ -185,10 +185,13 @@ namespace Component.BookView.Configuration
                 {
                     var objValue = fieldInfo.GetValue(obj);
 
-                    // Null fields are skipped and keep whatever the new instance's constructor
-                    // set, not null.
+                    // Null fields stay null in the copy, whatever the new instance's constructor
+                    // set.
                     if (objValue == null)
+                    {
+                        fieldInfo.SetValue(toRet, null);
                         continue;
+                    }
 
                     Object value = circular.ContainsKey(objValue) ? circular[objValue] : Process(objValue, circular);
                     fieldInfo.SetValue(toRet, value);

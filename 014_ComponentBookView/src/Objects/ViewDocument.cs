@@ -94,10 +94,9 @@ namespace Component.BookView.Objects
         }
         internal void RemoveViewContainer(ViewContainer contaier) {
             ViewContainers.Remove(contaier);
-            if (ViewContainers.Count == 0) {
-                // Removing a non-current container leaves a stale _currentContainer only while
-                // other containers remain.
-                _currentContainer = null;
+            if (_currentContainer == contaier) {
+                // The last remaining container becomes current, or none when it was the last one.
+                _currentContainer = ViewContainers.Count > 0 ? ViewContainers[ViewContainers.Count - 1] : null;
             }
         }
         internal void SetActiveViewContainer(ViewContainer contaier) {

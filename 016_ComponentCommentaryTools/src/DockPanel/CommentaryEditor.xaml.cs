@@ -36,6 +36,10 @@ namespace Component.CommentaryTools.DockPanel
         /// Pending deletions. They are applied before the edits when saving.
         /// </summary>
         private Collection<Comment> _commentsToDelete;
+        /// <summary>
+        /// The shown verse's comments as stored, so that only edited ones are stashed.
+        /// </summary>
+        private Collection<Comment> _loadedComments = new Collection<Comment>();
 
         public CommentaryEditor()
         {
@@ -148,6 +152,7 @@ namespace Component.CommentaryTools.DockPanel
                     case MessageBoxResult.No:
                         _modifiedComments.Clear();
                         _commentsToDelete.Clear();
+                        _commentaryInfoChanged = false;
                         break;
                 }
             }
@@ -161,7 +166,9 @@ namespace Component.CommentaryTools.DockPanel
                 _isChangingCommentary = false;
                 this.ReadNewComments();
             }
-            
+            // The bindings have already shown the new commentary's info, which is no edit.
+            _commentaryInfoChanged = false;
+
         }
 
         /// <summary>
@@ -180,6 +187,7 @@ namespace Component.CommentaryTools.DockPanel
                     // The commentary's own info is saved first, then deletions, then edits. Both
                     // lists are cleared only after they are applied.
                     currentCommentary.SaveCommentaryInfo();
+                    _commentaryInfoChanged = false;
                     if (_commentsToDelete.Count > 0)
                     {
                         // remove all deleted comments 
@@ -226,6 +234,8 @@ namespace Component.CommentaryTools.DockPanel
                 var currentCommentary = this.cmbCommentaries.SelectedItem as CommentaryInfo;
                 if (!this.SaveCurrentChanges(currentCommentary)) return;
             }
+            // The saved comments are detached, so closing does not stash them again.
+            this.tbComments.ItemsSource = null;
             this.Close();
         }
 
@@ -350,10 +360,10 @@ namespace Component.CommentaryTools.DockPanel
             if (this.tbComments.ItemsSource != null)
             {
                 var newComments = this.tbComments.ItemsSource as Collection<Comment>;
-                // Every shown comment is stashed, edited or not, so each visited verse adds its
-                // comments to the pending edits.
+                // Only shown comments that differ from their stored copy, or are new, are stashed.
                 foreach (Comment singleComment in newComments)
                 {
+                    if (_loadedComments.Any(c => c.CommentId == singleComment.CommentId && c.CommentTitle == singleComment.CommentTitle && c.CommentText == singleComment.CommentText)) continue;
                     // A comment waiting for deletion is not stashed, so saving does not write it back.
                     if (_commentsToDelete.FirstOrDefault(c => c.CommentId == singleComment.CommentId) != null) continue;
                     // if there is already a modified comment inside the storage 
@@ -378,18 +388,20 @@ namespace Component.CommentaryTools.DockPanel
                 // Comments are loaded fresh from the commentary. The unsaved versions are laid
                 // over them below.
                 var newComments = currentCommentary.GetCommentFor(currentVerseNumber);
+                _loadedComments = currentCommentary.GetCommentFor(currentVerseNumber);
                 for (int i = 0; i < newComments.Count; i++)
                 {
                     var commentFromSaveList = _modifiedComments.FirstOrDefault(c => c.CommentId == newComments[i].CommentId);
                     var commentFromDeleteList = _commentsToDelete.FirstOrDefault(c => c.CommentId == newComments[i].CommentId);
                     // Unsaved edits replace the loaded copies at the same index, so they survive
-                    // moving between verses. Comments also marked for deletion keep their loaded
-                    // copy.
+                    // moving between verses. Comments marked for deletion are not shown again.
                     if (commentFromSaveList != null && commentFromDeleteList == null)
                     {
                         newComments.RemoveAt(i);
                         newComments.Insert(i, commentFromSaveList);
                     }
+                    if (commentFromDeleteList != null)
+                        newComments.RemoveAt(i--);
                 }
 
 
