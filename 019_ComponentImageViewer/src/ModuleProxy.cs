@@ -290,9 +290,7 @@ namespace Component.ImageViewer
                     if (viewPlugin.ActivatingButton.HasControls)
                     {
                         viewPlugin.ActivatingButton.IsChecked = false;
-                        // This cast runs even when currentViewContainer is null, so a visible
-                        // non-container control with plugins loaded throws here.
-                        if (viewPlugin.GetType() == ((ViewContainer)control).CurrentView.GetType())
+                        if ((currentViewContainer != null) && (viewPlugin.GetType() == currentViewContainer.CurrentView.GetType()))
                         {
                             viewPlugin.ActivatingButton.IsChecked = isVisible;
                             if ((currentViewContainer != null) && isVisible)
@@ -365,14 +363,13 @@ namespace Component.ImageViewer
             commandStrip.ToolGroups.Add(toolGroupViews);
             toolGroupViews.ToolItems = new Collection<CommandToolItem>();
 
-            // Viewer buttons are added to the new-view group, so toolGroupViews is registered but
-            // stays empty.
+            // Viewer buttons go into the view-management group.
             foreach (ImageViewerBase viewPlugin in _viewPlugins)
             {
                 // Every viewer button shares one click handler, which finds the sender among the
                 // plugins' buttons.
                 viewPlugin.ActivatingButton.DynamicButtonDescription.Click += new RoutedEventHandler(ViewTypechanged_Click);
-                toolGroupNewView.ToolItems.Add(viewPlugin.ActivatingButton);
+                toolGroupViews.ToolItems.Add(viewPlugin.ActivatingButton);
             }
 
             commandStrip.LocalConfiguration = new LocalConfigurationDefinition();
@@ -497,9 +494,9 @@ namespace Component.ImageViewer
         /// <returns>   true if it succeeds, false if it fails.  </returns>
         private bool WriteConfiguration(String filename)
         {
-            // Throws outside the try when no plugins were found, since _currentViewType is then
-            // null.
-            ImageViewerConfiguration.DefaultViewType = _currentViewType.ToString();
+            // With no plugins found _currentViewType is null and the saved default type is kept.
+            if (_currentViewType != null)
+                ImageViewerConfiguration.DefaultViewType = _currentViewType.ToString();
             try
             {
                 // StreamWriter overwrites any existing file, so a failed serialize can leave a

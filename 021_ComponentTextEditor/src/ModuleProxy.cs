@@ -303,9 +303,8 @@ namespace Component.TextEditor
                                 }
                             }
 
-                            // The header is built from verseNumber, which is null on this branch
-                            // because the Document was not a VerseNumber.
-                            text = string.Format("{0}\r\n{1}", verseNumber.ToString(false), versetext);
+                            // The header is the readable range or range collection.
+                            text = string.Format("{0}\r\n{1}", verseRange != null ? verseRange.ToString(false) : (_documentToBeEdited.Document as VerseRangeCollection)?.ToString(false), versetext);
                         }
                     }
                     break;

@@ -90,6 +90,8 @@ namespace Component.TextReader
 
         public void Closing()
         {
+            MessengerExtendCommand.Results -= new ExtendCommandEventHandler( MessengerExtendCommand_Results );
+            if (_synthesizer != null) _synthesizer.Dispose();
         }
 
         #endregion

@@ -49,6 +49,10 @@ namespace Component.DictionaryTools.DockPanel
 
         private void DictionaryEditor_Closing(object sender, CancelEventArgs e)
         {
+            // The entry still shown is queued when its text differs from the saved one.
+            if (cmbEntries.SelectedItem != null && cmbDictionaries.SelectedItem is Source.DictionaryData.DictionaryInfo shown
+                && (shown.ReadEntryExplanation((string)cmbEntries.SelectedItem) ?? string.Empty).Trim() != txtEntryExplanation.Text.Trim())
+                SaveCurrentEntryBeforeExit();
             // Asks only when entry edits are pending or a title, short title or language field
             // changed.
             if ((_changedEntries != null && _changedEntries.Count > 0) || _dictionaryInfoChanged)
@@ -125,10 +129,14 @@ namespace Component.DictionaryTools.DockPanel
                     case MessageBoxResult.Cancel:
                     default:
                         // The previous dictionary is selected again, with its entries and pending
-                        // edits.
-                        _isChangingDictionary = true;
-                        cmbDictionaries.SelectedItem = e.RemovedItems[0];
-                        _isChangingDictionary = false;
+                        // edits, once this selection change has finished.
+                        object previous = e.RemovedItems[0];
+                        Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            _isChangingDictionary = true;
+                            cmbDictionaries.SelectedItem = previous;
+                            _isChangingDictionary = false;
+                        }));
                         e.Handled = true;
                         return;
                 }
@@ -157,6 +165,7 @@ namespace Component.DictionaryTools.DockPanel
             if (currentDictionary != null)
             {
                 currentDictionary.SaveDictionaryInfo();
+                _dictionaryInfoChanged = false;
 
                 if (_changedEntries.Count > 0)
                 {

@@ -145,7 +145,7 @@ namespace Component.Images.DockPanels
         else
         {
           //find all files in the directory
-          IEnumerable<string> imageFiles = Directory.EnumerateFiles(imagePath);
+          IEnumerable<string> imageFiles = Directory.GetFiles(imagePath);
           Group imageItem = null;
           if (imageFiles.Count() > 0)
           {
@@ -187,9 +187,10 @@ namespace Component.Images.DockPanels
             }
 
             string name = Path.GetFileNameWithoutExtension(Path.GetDirectoryName(imageFile));
-            string newFile = Path.Combine(Path.GetDirectoryName(imageFile), string.Format("{0}{1:d6}{2}", name, index, extension));
-            // File.Move throws IOException if a file with the new name already exists, and that
-            // ends the scan.
+            string newFile;
+            // Indexes whose name is already taken, e.g. by an earlier rename, are skipped.
+            while (File.Exists(newFile = Path.Combine(Path.GetDirectoryName(imageFile), string.Format("{0}{1:d6}{2}", name, index, extension))))
+              index++;
             File.Move(imageFile, newFile);
 
             // Name and Description keep the file's name from before the rename. FileLocation is

@@ -93,11 +93,11 @@ namespace Component.ImageViewer.Objects
         internal void RemoveViewContainer(ViewContainer contaier)
         {
             ViewContainers.Remove(contaier);
-            // Clearing the current container on the last removal makes the module create a new one
-            // when the next image opens.
-            if (ViewContainers.Count == 0)
+            // A removed current container gives way to the last one left; with none left the
+            // module creates a new one when the next image opens.
+            if (_currentContainer == contaier)
             {
-                _currentContainer = null;
+                _currentContainer = ViewContainers.Count > 0 ? ViewContainers[ViewContainers.Count - 1] : null;
             }
         }
 

@@ -87,9 +87,9 @@ namespace Component.ImageViewer.ViewPlugin
         public override void EndInit()
         {
             base.EndInit();
-            // The flag is only cleared; no refresh runs here, so values set during initialisation
-            // are not drawn until another change or an explicit OnRefreshView call.
+            // Values set during initialisation are drawn once here.
             _isBeingInitialised = false;
+            OnRefreshView();
         }
 
         /// <summary>

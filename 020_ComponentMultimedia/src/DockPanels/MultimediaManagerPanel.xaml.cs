@@ -132,7 +132,7 @@ namespace Component.Multimedia.DockPanels
                 else
                 {
                     // get files
-                    IEnumerable<string> files = Directory.EnumerateFiles(subDirectory);
+                    IEnumerable<string> files = Directory.GetFiles(subDirectory);
                     Group baseGroup = null;
                     if (files.Count() > 0)
                     {
@@ -171,7 +171,10 @@ namespace Component.Multimedia.DockPanels
                         // in enumeration order. For example, the third file "intro.mp3" in folder
                         // "Ch1" becomes "Ch1000003.mp3". Name and Description keep the old file
                         // name, and FileLocation is stored relative to the application root.
-                        string newPath = Path.Combine(Path.GetDirectoryName(file), String.Format("{0}{1:d6}{2}", parentPath, index2, ext));
+                        // Counters whose name is already taken, e.g. by an earlier rename, are skipped.
+                        string newPath;
+                        while (File.Exists(newPath = Path.Combine(Path.GetDirectoryName(file), String.Format("{0}{1:d6}{2}", parentPath, index2, ext))))
+                            index2++;
                         File.Move(file, newPath);
                         SourceFile newFile = new SourceFile()
                         {
