@@ -39,7 +39,7 @@ namespace Component.CommentaryTools.DockPanel
         /// <summary>
         /// The shown verse's comments as stored, so that only edited ones are stashed.
         /// </summary>
-        private Collection<Comment> _loadedComments = new Collection<Comment>();
+        private List<(Guid, string, string)> _loadedComments = new List<(Guid, string, string)>();
 
         public CommentaryEditor()
         {
@@ -363,7 +363,7 @@ namespace Component.CommentaryTools.DockPanel
                 // Only shown comments that differ from their stored copy, or are new, are stashed.
                 foreach (Comment singleComment in newComments)
                 {
-                    if (_loadedComments.Any(c => c.CommentId == singleComment.CommentId && c.CommentTitle == singleComment.CommentTitle && c.CommentText == singleComment.CommentText)) continue;
+                    if (_loadedComments.Contains((singleComment.CommentId, singleComment.CommentTitle, singleComment.CommentText))) continue;
                     // A comment waiting for deletion is not stashed, so saving does not write it back.
                     if (_commentsToDelete.FirstOrDefault(c => c.CommentId == singleComment.CommentId) != null) continue;
                     // if there is already a modified comment inside the storage 
@@ -388,7 +388,7 @@ namespace Component.CommentaryTools.DockPanel
                 // Comments are loaded fresh from the commentary. The unsaved versions are laid
                 // over them below.
                 var newComments = currentCommentary.GetCommentFor(currentVerseNumber);
-                _loadedComments = currentCommentary.GetCommentFor(currentVerseNumber);
+                _loadedComments = newComments.Select(c => (c.CommentId, c.CommentTitle, c.CommentText)).ToList();
                 for (int i = 0; i < newComments.Count; i++)
                 {
                     var commentFromSaveList = _modifiedComments.FirstOrDefault(c => c.CommentId == newComments[i].CommentId);
